@@ -1,0 +1,6 @@
+namespace Qualavo.ApiGateway.Auth;
+
+public interface IDataSerializer<out TModel>
+{
+    TModel Deserialize(byte[] data);
+}

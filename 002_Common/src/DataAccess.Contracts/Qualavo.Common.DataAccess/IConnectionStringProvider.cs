@@ -1,0 +1,7 @@
+namespace Qualavo.ApiGateway.Auth;
+
+public interface IConnectionStringProvider
+{
+    string ConnectionString { get; }
+    string ConnectionStringReadOnly { get; set; }
+}

@@ -1,0 +1,5 @@
+namespace Qualavo.Events.Customer;
+
+public class CustomerChangeEvent : BaseEvent
+{
+}

@@ -1,0 +1,5 @@
+namespace Qualavo.Events.Employee;
+
+public class EmployeeDeleteEvent : BaseEvent
+{
+}

@@ -1,0 +1,5 @@
+namespace Qualavo.Events.Assign;
+
+public class DropAssignAttemptEvent : BaseEvent
+{
+}

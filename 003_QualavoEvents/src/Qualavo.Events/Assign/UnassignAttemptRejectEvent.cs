@@ -1,0 +1,6 @@
+namespace Qualavo.Events.Assign;
+
+public class UnassignAttemptRejectEvent : BaseEvent
+{
+    public string Reason { get; set; }
+}

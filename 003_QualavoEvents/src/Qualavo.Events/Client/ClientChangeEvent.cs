@@ -1,0 +1,6 @@
+namespace Qualavo.Events.Client;
+
+public class ClientChangeEvent : BaseEvent
+{
+    public string? Name { get; set; }
+}

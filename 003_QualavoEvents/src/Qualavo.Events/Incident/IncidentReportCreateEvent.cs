@@ -1,0 +1,5 @@
+namespace Qualavo.Events.Incident;
+
+public class IncidentReportCreateEvent : BaseEvent
+{
+}

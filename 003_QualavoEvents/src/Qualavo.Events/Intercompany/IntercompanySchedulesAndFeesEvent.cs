@@ -1,0 +1,5 @@
+namespace Qualavo.Events.Intercompany;
+
+public class IntercompanySchedulesAndFeesEvent : BaseEvent
+{
+}

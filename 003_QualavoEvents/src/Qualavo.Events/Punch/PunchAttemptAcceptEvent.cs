@@ -1,0 +1,5 @@
+namespace Qualavo.Events.Punch;
+
+public class PunchAttemptAcceptEvent : BaseEvent
+{
+}

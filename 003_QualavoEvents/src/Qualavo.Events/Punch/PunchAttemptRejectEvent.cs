@@ -1,0 +1,6 @@
+namespace Qualavo.Events.Punch;
+
+public class PunchAttemptRejectEvent : BaseEvent
+{
+    public string Reason { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.Events.Punch;
+
+public abstract class PunchEvent : BaseEvent
+{
+    public Guid ScheduleUuid { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace Qualavo.Events.Punch;
+
+public enum PunchType
+{
+	In = 1,
+	Out = 2,
+	StatusCheck = 3
+}

@@ -1,0 +1,5 @@
+namespace Qualavo.Events.Schedule;
+
+public class ScheduleChangeEvent : BaseEvent
+{
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.Events.Schedule;
+
+public class ScheduleVisibleChangeEvent : BaseEvent
+{
+    public bool? IsExternallyVisible { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.Events.SecurityProvider;
+
+public class SecurityProviderChangeEvent : BaseEvent
+{
+    public string Name { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.Events.WorkOrder;
+
+public class WorkOrderChangeEvent : BaseEvent
+{
+    public string WorkOrderNumber { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace Qualavo.GuardTours.Contract.Common.Enums;
+
+public enum CheckpointType
+{
+    Unknown,
+    QrCode,
+    Nfc,
+}

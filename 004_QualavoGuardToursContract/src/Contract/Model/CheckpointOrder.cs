@@ -1,0 +1,7 @@
+namespace Qualavo.GuardTours.Contract.Model;
+
+public enum CheckpointOrder
+{
+    NoOrderRequired,
+    Sequential
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.GuardTours.Contract.CreateTaskTemplate;
+
+public class CreateTaskTemplateResponse
+{
+    public int TaskTemplateId { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.GuardTours.Contract.CreateTourRouteTemplate;
+
+public class CreateTourRouteTemplateResponse
+{
+    public int TourRouteTemplateVersionId { get; set; }
+}

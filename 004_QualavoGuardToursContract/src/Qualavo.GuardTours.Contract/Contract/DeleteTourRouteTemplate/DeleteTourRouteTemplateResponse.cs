@@ -1,0 +1,6 @@
+namespace Qualavo.GuardTours.Contract.DeleteTourRouteTemplate;
+
+public class DeleteTourRouteTemplateResponse
+{
+    // Currently no methods on the response
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.GuardTours.Contract;
+
+public interface IClientBasedRequest
+{
+    Guid ClientUuid {  get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.GuardTours.Contract;
+
+public interface IWorkOrderLineageBasedRequest
+{
+    Guid WorkOrderLineageId { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.GuardTours.Contract.Interfaces;
+
+public interface IScheduleRequest
+{
+    int ScheduleId { get; }
+}

@@ -1,0 +1,8 @@
+namespace Qualavo.GuardTours.Contract.Model;
+
+public enum CheckpointType
+{
+    Unknown,
+    QrCode,
+    Nfc,
+}

@@ -1,0 +1,7 @@
+namespace Qualavo.GuardTours.Contract.Common.Enums;
+
+public enum CheckpointOrder
+{
+    NoOrderRequired,
+    Sequential
+}

@@ -1,0 +1,7 @@
+namespace Qualavo.GuardTours.Contract.ValidateTourRouteTemplate;
+
+public enum ValidationStage
+{
+    TourDetails,
+    Checkpoints
+}

@@ -1,0 +1,7 @@
+namespace Qualavo.Mobile.Questions.Models;
+
+public enum BooleanTagType
+{
+    Switch,
+    Checkbox,
+}

@@ -1,0 +1,8 @@
+namespace Qualavo.Mobile.Shared;
+
+public enum Direction
+{
+    Left,
+    Right,
+    Straight,
+}

@@ -1,0 +1,8 @@
+namespace Qualavo.Mobile.Shared;
+
+public enum TourTiming
+{
+    Now,
+    Upcoming,
+    Past,
+}

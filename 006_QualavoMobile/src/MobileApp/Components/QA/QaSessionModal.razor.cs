@@ -1,0 +1,14 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Qualavo.Mobile.Components;
+using Qualavo.Mobile.ViewModels;
+using Qualavo.Mobile.ViewModels.Management;
+
+namespace Qualavo.Mobile.QA;
+
+public partial class QaSessionModal : BaseVMModalComponent<QaSessionModalViewModel>
+{
+    [Parameter]
+    public override required QaSessionModalViewModel ViewModel { get; set; }
+    public override IEnumerable<string> PropertyUpdatesToIgnore => new HashSet<string> { "SkipRequiredBroadcasts" };
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Linq.Expressions;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Qualavo.Mobile.Questions.Models;
+using Telerik.Blazor.Components;
+
+namespace Qualavo.Mobile.Questions
+{
+    public class PhoneNumberTagQuestionComponent : ComponentBase
+    {
+        [EditorRequired, Parameter]
+        public PhoneNumberTagQuestion TagQuestion { get; set; } = null!;
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            if (TagQuestion.IsVisible)
+            {
+                builder.OpenElement(0, "div");
+                builder.AddAttribute(1, "class", "question" + (string.IsNullOrWhiteSpace(TagQuestion.Answer.Value) ? "" : " answered"));
+                builder.AddContent(2, TagQuestion.QuestionText);
+                builder.AddMarkupContent(3, "\r\n        ");
+                builder.OpenComponent<TelerikMaskedTextBox>(4);
+                builder.AddComponentParameter(5, "Class", "mt-2");
+                builder.AddComponentParameter(6, "Mask", "000-000-0000");
+                builder.AddComponentParameter(7, "MaskOnFocus", false);
+                builder.AddComponentParameter(8, "Value", TagQuestion.Answer.Value);
+                builder.AddComponentParameter(9, "ValueChanged", EventCallback.Factory.Create<string>(this, value => TagQuestion.Answer.Value = value));
+                builder.AddComponentParameter(10, "ValueExpression", (Expression<Func<string>>)(() => TagQuestion.Answer.Value));
+                builder.CloseComponent();
+                if (!TagQuestion.Answer.IsValid)
+                {
+                    builder.OpenElement(11, "label");
+                    builder.AddAttribute(12, "class", "error");
+                    builder.AddMarkupContent(13, "<img class=\"me-1 align-top\" src=\"images/redX.svg\">");
+                    builder.AddContent(14, TagQuestion.Answer.Errors?.FirstOrDefault());
+                    builder.CloseElement();
+                }
+                builder.CloseElement();
+            }
+        }
+    }
+}

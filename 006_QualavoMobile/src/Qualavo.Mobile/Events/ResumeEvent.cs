@@ -1,0 +1,5 @@
+namespace Qualavo.Mobile.Events;
+
+public class ResumeEvent
+{
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.Mobile
+{
+	public class Resource : _Microsoft.Android.Resource.Designer.ResourceConstant
+    {
+    }
+}

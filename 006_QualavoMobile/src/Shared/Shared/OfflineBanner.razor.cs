@@ -1,0 +1,8 @@
+using Microsoft.AspNetCore.Components;
+
+namespace Qualavo.Mobile.Shared;
+
+public partial class OfflineBanner : ComponentBase
+{
+    
+}

@@ -1,0 +1,7 @@
+namespace Qualavo.Mobile.Api.Client.Models;
+
+public class IncidentFile
+{
+    public string Filename { get; set; }
+    public byte[] FileContent { get; set; }
+}

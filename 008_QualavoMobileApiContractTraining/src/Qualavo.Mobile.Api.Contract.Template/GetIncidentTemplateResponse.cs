@@ -1,0 +1,6 @@
+namespace Qualavo.Mobile.Api.Contract.Template;
+
+public class GetIncidentTemplateResponse
+{
+    public List<TemplateItem> Items { get; set; }
+}

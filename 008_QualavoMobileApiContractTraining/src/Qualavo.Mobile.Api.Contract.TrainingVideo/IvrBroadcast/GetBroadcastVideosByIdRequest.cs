@@ -1,0 +1,6 @@
+namespace Qualavo.Mobile.Api.Contract.IvrBroadcast;
+
+public class GetBroadcastVideosByIdRequest
+{
+    public long Id { get; set; }
+}

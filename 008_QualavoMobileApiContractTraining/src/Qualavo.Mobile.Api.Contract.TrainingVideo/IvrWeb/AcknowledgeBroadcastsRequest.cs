@@ -1,0 +1,6 @@
+namespace Qualavo.Mobile.Api.Contract.IvrWeb;
+
+public class AcknowledgeBroadcastsRequest
+{
+    public string[] Names { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.Mobile.Api.Contract.IvrWeb;
+
+public class GetBroadcastMessagesForMobileRequest
+{
+    public BroadcastTarget BroadcastTarget { get; set; }
+}

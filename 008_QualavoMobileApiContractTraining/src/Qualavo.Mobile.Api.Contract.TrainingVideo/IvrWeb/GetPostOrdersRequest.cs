@@ -1,0 +1,6 @@
+namespace Qualavo.Mobile.Api.Contract.IvrWeb;
+
+public class GetPostOrdersRequest : ApiCollectionEnumeratorRequestBase
+{
+    public int WorkOrderId { get; set; }
+}

@@ -1,0 +1,5 @@
+using System.Net.Http;
+
+namespace Qualavo.Mobile.Api.Shared;
+
+public enum RequestParameterType { Query, Body }

@@ -1,0 +1,8 @@
+namespace Qualavo.Mobile.Shared.Exceptions
+{
+  public class HttpRequestConnectionException : Exception
+  {
+    public HttpRequestConnectionException(string message) : base(message) { }
+  }
+
+}

@@ -1,0 +1,6 @@
+namespace Qualavo.Mobile.Shared.Helpers.Interfaces;
+
+public interface IClockInStatusHelper
+{
+  Task<bool> CheckIfClockedIn();
+}

@@ -1,0 +1,10 @@
+namespace Qualavo.Mobile.Shared.Models;
+
+public enum ClockingStatusEnum
+{
+  Init,
+  Clocking,
+  Proximity,
+  Fatal,
+  Success
+}

@@ -1,0 +1,8 @@
+namespace Qualavo.Mobile.Shared.Models;
+
+public enum ClockingTypeEnum
+{
+  ClockIn,
+  ClockOut,
+  CheckIn
+}

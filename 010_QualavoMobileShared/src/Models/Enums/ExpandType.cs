@@ -1,0 +1,9 @@
+namespace Qualavo.Mobile.Shared.Models.Enums
+{
+  public enum ExpandType
+  {
+    Arrows,
+    Skip,
+    Disabled
+  }
+}

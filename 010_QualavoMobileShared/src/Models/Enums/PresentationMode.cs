@@ -1,0 +1,8 @@
+namespace Qualavo.Mobile.Shared.Models;
+
+public enum PresentationMode
+{
+  Read,
+  Create,
+  Edit
+}

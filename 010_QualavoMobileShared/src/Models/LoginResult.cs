@@ -1,0 +1,13 @@
+namespace Qualavo.Mobile.Shared.Models;
+
+public enum LoginResultEnum
+{
+  Success,
+  InvalidPin,
+  InvalidPinTakeoverPossible,
+  TakeoverSelect,
+  MultipleSchedules,
+  InvalidPinTakeoverFailed,
+  InvalidPinTakeoverNoLongerPossible,
+  GpsOutOfBounds
+}

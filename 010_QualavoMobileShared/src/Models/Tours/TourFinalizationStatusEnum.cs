@@ -1,0 +1,8 @@
+namespace Qualavo.Mobile.Shared.Models.Tours;
+
+public enum TourFinalizationStatusEnum
+{
+  Success,
+  GeneralFailure,
+  TagsRemain
+}

@@ -1,0 +1,7 @@
+namespace Qualavo.Mobile.Shared.Models;
+
+public class QaSessionInfo
+{
+    public Guid SessionId { get; set; }
+    public DateTime SessionStartedDate { get; set; }
+}

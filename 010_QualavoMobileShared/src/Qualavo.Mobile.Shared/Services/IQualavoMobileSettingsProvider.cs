@@ -1,0 +1,10 @@
+using Qualavo.Mobile.Api.Client;
+
+namespace Qualavo.Mobile.Shared.Services
+{
+    public interface IQualavoMobileSettingsProvider
+    {
+        QualavoMobileSettings GetSettings();
+        void UpdateSettings(QualavoMobileSettings qualavoMobileSettings);
+    }
+}

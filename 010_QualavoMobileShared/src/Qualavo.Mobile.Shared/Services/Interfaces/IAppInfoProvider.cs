@@ -1,0 +1,10 @@
+using Qualavo.Mobile.Api.Shared.Models;
+
+namespace Qualavo.Mobile.Shared.Services.Interfaces
+{
+    public interface IAppInfoProvider
+    {
+        void UpdateLocationData(LocationInfo locationInfo);
+        LogProperties GetLogProperties();
+    }
+}

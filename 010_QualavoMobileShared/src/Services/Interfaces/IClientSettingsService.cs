@@ -1,0 +1,8 @@
+using Qualavo.Mobile.Api.Client.Models;
+
+namespace Qualavo.Mobile.Shared.Services;
+
+public interface IClientSettingsService
+{
+  Task<ProvisioningInfoResponse?> SetupMobileClient(string companyDomain);
+}
