@@ -2,4 +2,4 @@ using System.Net.Http;
 
 namespace Qualavo.Mobile.Api.Shared;
 
-public enum RequestParameterType { Query, Body }
+public enum RequestParameterType { Query, Body, QUERY = Query, JSON = Body }
