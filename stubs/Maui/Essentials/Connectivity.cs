@@ -22,10 +22,9 @@ public enum ConnectionProfile
     WiFi
 }
 
-public class ConnectivityChangedEventArgs(NetworkAccess access, IEnumerable<ConnectionProfile> connectionProfiles) : EventArgs
+public class ConnectivityChangedEventArgs(NetworkAccess access) : EventArgs
 {
     public NetworkAccess NetworkAccess { get; } = access;
-    public IEnumerable<ConnectionProfile> ConnectionProfiles { get; } = connectionProfiles;
 }
 
 public interface IConnectivity
@@ -62,5 +61,5 @@ class ConnectivityImplementation : IConnectivity
     public event EventHandler<ConnectivityChangedEventArgs>? ConnectivityChanged;
 
     internal void RaiseConnectivityChanged() =>
-        ConnectivityChanged?.Invoke(this, new ConnectivityChangedEventArgs(NetworkAccess, ConnectionProfiles));
+        ConnectivityChanged?.Invoke(this, new ConnectivityChangedEventArgs(NetworkAccess));
 }

@@ -53,10 +53,10 @@ class DeviceInfoImplementation : IDeviceInfo
         catch (Exception) { return string.Empty; }
     }
 
-    public string Model => Dmi("product_name") is { Length: > 0 } model ? model : RuntimeInformation.OSArchitecture.ToString();
+    public string Model => Dmi("product_name") is { Length: > 0 } model ? model : RuntimeInformation.OSDescription;
     public string Manufacturer => Dmi("sys_vendor");
     public string Name => Environment.MachineName;
-    public DevicePlatform Platform => DevicePlatform.Create(RuntimeInformation.OSDescription.Split(' ')[0]);
+    public DevicePlatform Platform => DevicePlatform.Create(OperatingSystem.IsLinux() ? "Linux" : OperatingSystem.IsWindows() ? "Windows" : OperatingSystem.IsMacOS() ? "macOS" : "Unknown");
     public DeviceType DeviceType => DeviceType.Unknown;
 }
 

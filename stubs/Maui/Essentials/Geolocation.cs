@@ -23,7 +23,6 @@ public class Location
     public double Longitude { get; set; }
     public double? Altitude { get; set; }
     public double? Accuracy { get; set; }
-    public DateTimeOffset Timestamp { get; set; } = DateTimeOffset.UtcNow;
 
     /// <summary>Great-circle (haversine) distance from this location to the given point.</summary>
     public double CalculateDistance(double latitude, double longitude, DistanceUnits units)
@@ -35,8 +34,6 @@ public class Location
         var kilometers = EarthRadiusKilometers * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
         return units == DistanceUnits.Miles ? kilometers / KilometersPerMile : kilometers;
     }
-
-    public override string ToString() => $"Latitude: {Latitude}, Longitude: {Longitude}, Altitude: {Altitude}, Accuracy: {Accuracy}";
 }
 
 public enum GeolocationAccuracy

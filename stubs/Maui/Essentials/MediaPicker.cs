@@ -4,34 +4,29 @@ using Microsoft.Maui.Storage;
 
 namespace Microsoft.Maui.Media;
 
-public class MediaPickerOptions
-{
-    public string? Title { get; set; }
-}
-
 public interface IMediaPicker
 {
     bool IsCaptureSupported { get; }
-    Task<FileResult?> CapturePhotoAsync(MediaPickerOptions? options = null);
-    Task<FileResult?> PickPhotoAsync(MediaPickerOptions? options = null);
+    Task<FileResult?> CapturePhotoAsync();
+    Task<FileResult?> PickPhotoAsync();
 }
 
 public static class MediaPicker
 {
     public static IMediaPicker Default { get; } = new MediaPickerImplementation();
 
-    public static Task<FileResult?> CapturePhotoAsync(MediaPickerOptions? options = null) => Default.CapturePhotoAsync(options);
+    public static Task<FileResult?> CapturePhotoAsync() => Default.CapturePhotoAsync();
 
-    public static Task<FileResult?> PickPhotoAsync(MediaPickerOptions? options = null) => Default.PickPhotoAsync(options);
+    public static Task<FileResult?> PickPhotoAsync() => Default.PickPhotoAsync();
 }
 
 class MediaPickerImplementation : IMediaPicker
 {
     public bool IsCaptureSupported => true;
 
-    public Task<FileResult?> CapturePhotoAsync(MediaPickerOptions? options = null) =>
+    public Task<FileResult?> CapturePhotoAsync() =>
         Qualavo.Stubs.Maui.DeviceState.RequestPhoto(Qualavo.Stubs.Maui.PhotoSource.Camera);
 
-    public Task<FileResult?> PickPhotoAsync(MediaPickerOptions? options = null) =>
+    public Task<FileResult?> PickPhotoAsync() =>
         Qualavo.Stubs.Maui.DeviceState.RequestPhoto(Qualavo.Stubs.Maui.PhotoSource.Gallery);
 }

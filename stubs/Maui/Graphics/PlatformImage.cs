@@ -86,16 +86,12 @@ namespace Microsoft.Maui.Graphics.Platform
         {
             Width = width;
             Height = height;
-            DisplayScale = displayScale;
-            Dpi = dpi;
             _bitmap = new Image<Rgba32>(width, height, transparent ? SixLabors.ImageSharp.Color.Transparent : SixLabors.ImageSharp.Color.White);
             Canvas = new PlatformCanvas(_bitmap, displayScale);
         }
 
         public int Width { get; }
         public int Height { get; }
-        public float DisplayScale { get; }
-        public int Dpi { get; }
         public PlatformCanvas Canvas { get; }
         public IImage Image => new StandInImage(_bitmap);
     }

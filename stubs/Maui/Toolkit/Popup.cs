@@ -8,7 +8,7 @@ namespace CommunityToolkit.Maui.Views
 {
     public class Popup : Element
     {
-        readonly TaskCompletionSource<object?> _result = new();
+        readonly TaskCompletionSource<object?> _result = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
         public View? Content { get; set; }
         public LayoutAlignment HorizontalOptions { get; set; } = LayoutAlignment.Center;
