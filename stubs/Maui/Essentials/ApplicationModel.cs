@@ -11,8 +11,7 @@ public enum PermissionStatus
     Denied,
     Disabled,
     Granted,
-    Restricted,
-    Limited
+    Restricted
 }
 
 public class PermissionException(string message) : UnauthorizedAccessException(message);
