@@ -62,17 +62,15 @@ public static class GuardToursApi
 
             var routes = seed.TourRoutes.Where(r => r.PositionId == schedule.PositionId).Select(state.Route).ToList();
             var existing = state.Tours.Values.Where(t => t.ScheduleId == scheduleId).ToList();
-            var today = DateTime.Today;
+            var today = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
             var tours = new List<TourAvailableV2>();
             foreach (var route in routes)
             {
                 var startingPoint = seed.TourRoutes.Single(r => r.Id == route.Id).StartingPoint;
                 foreach (var expected in route.ExpectedTours.Where(e => e.Days.HasFlag((TourDayOfWeek)today.DayOfWeek.MapDayOfWeekToTourDayOFWeek())))
                 {
-                    var start = today.Add(expected.StartTimeLocal.ToTimeSpan());
-                    var end = today.Add(expected.EndTimeLocal.ToTimeSpan()).AddDays(expected.IsOverNight ? 1 : 0);
-                    var saved = existing.FirstOrDefault(t => t.Route.Id == route.Id &&
-                        (t.MatchedExpectedTour == null || t.MatchedExpectedTour.StartTimeLocal == expected.StartTimeLocal));
+                    var (start, end) = Window(expected, today);
+                    var saved = existing.FirstOrDefault(t => t.Route.Id == route.Id && t.MatchedExpectedTour?.StartTimeLocal == expected.StartTimeLocal);
                     tours.Add(new TourAvailableV2
                     {
                         TourRouteId = route.Id,
@@ -100,6 +98,9 @@ public static class GuardToursApi
             }
 
             save.Tour.ScheduleId = save.ScheduleId;
+            var today = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
+            save.Tour.MatchedExpectedTour ??= state.Route(seed.TourRoutes.Single(r => r.Id == save.Tour.Route.Id)).ExpectedTours
+                .FirstOrDefault(e => Window(e, today).Start <= save.Tour.StartTimeLocal && save.Tour.StartTimeLocal <= Window(e, today).End);
             foreach (var file in save.Tour.CheckpointResults.SelectMany(c => c.TaskResults ?? []).SelectMany(t => t.CheckpointTaskResultFiles ?? []))
             {
                 var upload = state.Uploads.Values.FirstOrDefault(u => u.TourId == save.Tour.TourId && u.Filename == file.Filename && u.Content != null);
@@ -131,4 +132,7 @@ public static class GuardToursApi
             return Json.Result(response, Json.Pascal);
         });
     }
+
+    private static (DateTime Start, DateTime End) Window(ExpectedTours expected, DateTime today) =>
+        (today.Add(expected.StartTimeLocal.ToTimeSpan()), today.Add(expected.EndTimeLocal.ToTimeSpan()).AddDays(expected.IsOverNight ? 1 : 0));
 }
