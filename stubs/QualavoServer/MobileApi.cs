@@ -212,6 +212,7 @@ public static class MobileApi
             response.Success = response.Errors.Count == 0 && missing == null;
             if (response.Success)
             {
+                response.Errors = null;
                 state.Incidents.Enqueue(request);
             }
 
@@ -239,6 +240,7 @@ public static class MobileApi
             response.Success = results.Count == 0 && response.FailureReason == null;
             if (response.Success)
             {
+                response.Errors = null;
                 state.SupervisorVisits.Enqueue(request);
             }
 
@@ -320,7 +322,7 @@ public static class MobileApi
             var schedule = state.Schedule(session.ScheduleId)!;
             var position = state.Position(schedule.PositionId);
             var site = state.SiteOf(schedule);
-            var employee = session.EmployeeId == null ? null : state.Employee(schedule.EmployeeId ?? session.EmployeeId);
+            var employee = state.Employee(session.EmployeeId);
             return new GetPinInfoResponse
             {
                 SessionUuid = session.SessionUuid,
