@@ -21,4 +21,15 @@ public class BaseViewModel : ComponentBase, INotifyPropertyChanged {
     protected void OnPropertyChanged([CallerMemberName] string? propertyName = null) {
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
+
+    protected void NotifyPropertyChanged([CallerMemberName] string? propertyName = null) => OnPropertyChanged(propertyName);
+
+    protected void SetProperty(string propertyName) => OnPropertyChanged(propertyName);
+
+    protected bool Set<T>(ref T field, T value, string propertyName) {
+        if (EqualityComparer<T>.Default.Equals(field, value)) return false;
+        field = value;
+        OnPropertyChanged(propertyName);
+        return true;
+    }
 }

@@ -6,7 +6,7 @@ using System.ComponentModel;
 namespace Qualavo.Mobile.Components;
 
 public abstract class BaseVMComponent<T> : ComponentBase, IDisposable
-    where T : BaseViewModel
+    where T : Qualavo.Mobile.Shared.ViewModels.BaseViewModel
 {
     public abstract T ViewModel { get; set; }
 

@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components;
 namespace Qualavo.Mobile.Components;
 
 public abstract class BaseVMModalComponent<T> : BaseVMComponent<T>
-    where T : BaseViewModel
+    where T : Qualavo.Mobile.Shared.ViewModels.BaseViewModel
 {
     [Parameter]
     public bool IsVisible { get; set; }

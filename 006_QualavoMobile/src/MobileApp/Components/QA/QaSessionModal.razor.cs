@@ -1,8 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Qualavo.Mobile.Components;
-using Qualavo.Mobile.ViewModels;
-using Qualavo.Mobile.ViewModels.Management;
+using Qualavo.Mobile.Shared.ViewModels;
 
 namespace Qualavo.Mobile.QA;
 

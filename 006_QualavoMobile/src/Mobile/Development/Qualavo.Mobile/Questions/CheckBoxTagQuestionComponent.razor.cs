@@ -46,7 +46,7 @@ public class CheckBoxTagQuestionComponent : ComponentBase
             else
             {
                 builder.OpenComponent<TagIcon>(11);
-                builder.AddComponentParameter(12, "TagType", isChecked ? TagIconType.Complete : TagIconType.Incomplete);
+                builder.AddComponentParameter(12, "TagType", isChecked ? TagIconType.Completed : TagIconType.Incomplete);
                 builder.AddComponentParameter(13, "class", "mt-0 icon-medium");
                 builder.CloseComponent();
                 builder.AddMarkupContent(14, "\r\n            ");
