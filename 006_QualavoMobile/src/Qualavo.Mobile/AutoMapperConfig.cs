@@ -3,7 +3,7 @@ using Qualavo.GuardTours.Contract.GetAvailableToursBySchedule;
 using Qualavo.GuardTours.Contract.SaveTour;
 using Qualavo.Mobile.Api.Contract.IvrWeb;
 using Qualavo.Mobile.Api.Contract.Incident;
-using Qualavo.Mobile.Api.Shared.Models.LogProperties;
+using static Qualavo.Mobile.Api.Shared.Models.LogProperties;
 using DeviceInfo = Qualavo.Mobile.Api.Shared.Models.LogProperties.DeviceInfo;
 using Qualavo.Mobile.Pages;
 using Qualavo.Mobile.Shared;
@@ -45,7 +45,7 @@ public class AutoMapperConfig
             // Dashboard
             cfg.CreateMap<ManagerVisit, SupervisorVisitPage>().ReverseMap();
             cfg.CreateMap<PinInfo, DashboardPage>()
-                .ForMember(pi => pi.ClockTypeOverride, r => r.MapFrom(g => g.IsClockedIn ? ClockTypeEnum.In : ClockTypeEnum.Out))
+                .ForMember(pi => pi.ClockTypeOverride, r => r.MapFrom(g => g.IsClockedIn ? ClockTypeEnum.ClockOut : ClockTypeEnum.ClockIn))
                 .ReverseMap();
             
             // CreateSupervisorVisitRequest
@@ -81,10 +81,10 @@ public class AutoMapperConfig
                 .ForMember(pi => pi.IsClockedIn, r => r.MapFrom(g => g.ClockLast != null && g.ClockLast.Type == GetPinInfoResponse.ClockTypeEnum.In))
                 .ForMember(pi => pi.LastPunchDateTimeLocal, r => r.MapFrom(g => g.ClockLast != null ? g.ClockLast.TimeLocal : null))
                 .ForMember(pi => pi.LastPunchDateTimeUtc, r => r.MapFrom(g => g.ClockLast != null ? g.ClockLast.TimeUtc : null))
-                .ForMember(pi => pi.EndDateLocal, r => r.MapFrom(g => g.Schedule != null ? g.Schedule.EndDateLocal : null))
-                .ForMember(pi => pi.StartDateLocal, r => r.MapFrom(g => g.Schedule != null ? g.Schedule.StartDateLocal : null))
-                .ForMember(pi => pi.EndDateUtc, r => r.MapFrom(g => g.Schedule != null ? g.Schedule.EndDateUtc: null))
-                .ForMember(pi => pi.StartDateUtc, r => r.MapFrom(g => g.Schedule != null ? g.Schedule.StartDateUtc : null))
+                .ForMember(pi => pi.EndDateLocal, r => r.MapFrom(g => g.Schedule != null ? (DateTime?)g.Schedule.EndDateLocal : null))
+                .ForMember(pi => pi.StartDateLocal, r => r.MapFrom(g => g.Schedule != null ? (DateTime?)g.Schedule.StartDateLocal : null))
+                .ForMember(pi => pi.EndDateUtc, r => r.MapFrom(g => g.Schedule != null ? (DateTime?)g.Schedule.EndDateUtc: null))
+                .ForMember(pi => pi.StartDateUtc, r => r.MapFrom(g => g.Schedule != null ? (DateTime?)g.Schedule.StartDateUtc : null))
                 .ForMember(pi => pi.ScheduleStatus, r => r.MapFrom(g => g.Schedule.ScheduleStatus))
                 .ForMember(pi => pi.ClockLastTimeLocal, r => r.MapFrom(g => g.ClockLast.TimeLocal))
                 .ForMember(pi => pi.ClockLastType, r => r.MapFrom(g => g.AllClocks.Count > 0 ? g.ClockLast.Type : (GetPinInfoResponse.ClockTypeEnum?)null))

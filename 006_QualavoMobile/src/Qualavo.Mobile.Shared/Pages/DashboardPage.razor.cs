@@ -460,7 +460,7 @@ namespace Qualavo.Mobile.Pages
             if (ReloadPinInfoTimer?.Enabled == false)
                 ReloadPinInfoTimer.Start();
 
-            PostStatus = PostStatusEnum.NotYetStarted;
+            PostStatus = PostStatusEnum.Pending;
         }
 
 
@@ -509,8 +509,8 @@ namespace Qualavo.Mobile.Pages
         private async Task HandlePunchFailure(PunchFailure failure)
         {
             _lastPunchFailed = true;
-            ClockingStatus = ClockingStatusEnum.Null;
-            ScheduleStatusMonitor.ClockingStatus = ClockingStatusEnum.Null;
+            ClockingStatus = ClockingStatusEnum.Init;
+            ScheduleStatusMonitor.ClockingStatus = ClockingStatusEnum.Init;
 
             if (failure.GpsInfo != null)
             {
@@ -568,21 +568,21 @@ namespace Qualavo.Mobile.Pages
 
         private async Task HandleClockResponse()
         {
-            if (ClockingStatus != ClockingStatusEnum.InProgress)
+            if (ClockingStatus != ClockingStatusEnum.Success)
             {
-                ClockingStatus = ClockingStatusEnum.InProgress;
+                ClockingStatus = ClockingStatusEnum.Success;
                 StateHasChanged();
 
-                ClockingStatus = ClockingStatusEnum.Null;
+                ClockingStatus = ClockingStatusEnum.Init;
 
                 switch (ClockingType)
                 {
-                    case ClockingTypeEnum.Start when NextCheckInTimeUtc is null:
-                        ClockingType = ClockingTypeEnum.End;
+                    case ClockingTypeEnum.ClockIn when NextCheckInTimeUtc is null:
+                        ClockingType = ClockingTypeEnum.ClockOut;
                         IsClockedIn = true;
                         break;
-                    case ClockingTypeEnum.End:
-                        ClockingType = ClockingTypeEnum.Start;
+                    case ClockingTypeEnum.ClockOut:
+                        ClockingType = ClockingTypeEnum.ClockIn;
                         IsClockedIn = false;
                         break;
                     default:
@@ -625,7 +625,7 @@ namespace Qualavo.Mobile.Pages
 
             try
             {
-                ScheduleStatusMonitor.ClockingStatus = ClockingStatusEnum.Null;
+                ScheduleStatusMonitor.ClockingStatus = ClockingStatusEnum.Init;
                 IsBusy = true;
 
                 var pinInfo = await ReloadPinInfo();
@@ -715,7 +715,7 @@ namespace Qualavo.Mobile.Pages
                 
             IsBusy = true;
 
-            ClockingStatus = ClockingStatusEnum.Start;
+            ClockingStatus = ClockingStatusEnum.Clocking;
             StateHasChanged();
 
             var location = await GeolocationService.GetLocationAsync();
@@ -723,7 +723,7 @@ namespace Qualavo.Mobile.Pages
             if (location == null)
             {
                 await DialogService.AlertAsync("Location access failed", "Unable to access location");
-                ClockingStatus = ClockingStatusEnum.Null;
+                ClockingStatus = ClockingStatusEnum.Init;
                 IsBusy = false;
                 return;
             }
@@ -740,7 +740,7 @@ namespace Qualavo.Mobile.Pages
             {
                 _lastPunchFailed = true;
                 await DialogService.AlertAsync("Error", ex.Message);
-                ClockingStatus = ClockingStatusEnum.Null;
+                ClockingStatus = ClockingStatusEnum.Init;
             }
             catch (Exception ex)
             {
@@ -748,7 +748,7 @@ namespace Qualavo.Mobile.Pages
                 Logger.LogAdaptive(ex, "Failed to punch. {message}", ex.Message);
                 await DialogService.PunchFailedAlertAsync();
 
-                ClockingStatus = ClockingStatusEnum.Null;
+                ClockingStatus = ClockingStatusEnum.Init;
             }
             finally
             {
@@ -758,13 +758,13 @@ namespace Qualavo.Mobile.Pages
 
         private Task HandleClock(LocationInfo location, ClockingTypeEnum clockingType)
         {
-            ScheduleStatusMonitor.ClockingStatus = ClockingStatusEnum.Start;
+            ScheduleStatusMonitor.ClockingStatus = ClockingStatusEnum.Clocking;
             switch (clockingType)
             {
-                case ClockingTypeEnum.Start:
+                case ClockingTypeEnum.ClockIn:
                     AttemptedAction = "clock in";
                     return GuardInfoService.ClockIn(location);
-                case ClockingTypeEnum.End:
+                case ClockingTypeEnum.ClockOut:
                     AttemptedAction = "clock out";
                     return GuardInfoService.ClockOut(location);
                 case ClockingTypeEnum.CheckIn:

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Qualavo.Mobile.Shared.Models;
 using Qualavo.Mobile.Shared.Services.Interfaces;
-using Qualavo.Mobile.Shared.Utilities;
 using Qualavo.Mobile.Shared.ViewModels;
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Claims;

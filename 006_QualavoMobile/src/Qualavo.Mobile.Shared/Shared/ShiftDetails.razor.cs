@@ -11,10 +11,10 @@ namespace Qualavo.Mobile.Shared
         [Parameter] public DateTime? NextCheckInTimeUtc { get; set; }
         [Parameter] public required List<GetPinInfoResponse.ClockClass> AllClocks { get; set; }
         
-        private GetPinInfoResponse.ClockClass? LastClockIn => AllClocks?.FirstOrDefault(c => c.Type == GetPinInfoResponse.ClockTypeEnum.ClockIn && !c.IsStatusCheck);
+        private GetPinInfoResponse.ClockClass? LastClockIn => AllClocks?.FirstOrDefault(c => c.Type == GetPinInfoResponse.ClockTypeEnum.In && !c.IsStatusCheck);
         private TimeSpan CheckInTimeRemaining { get; set; }
         private TimeSpan CurrentTimeOnPost => LastClockIn?.TimeUtc == null ? default : DateTime.UtcNow.Subtract(LastClockIn.TimeUtc.Value);
-        private DateTime? PreviousClockOut => AllClocks?.FirstOrDefault(c => c.Type == GetPinInfoResponse.ClockTypeEnum.ClockOut)?.TimeLocal;
+        private DateTime? PreviousClockOut => AllClocks?.FirstOrDefault(c => c.Type == GetPinInfoResponse.ClockTypeEnum.Out)?.TimeLocal;
         private readonly string _hoursMinutesFormat = "h:mm tt";
         private readonly string _hoursMinutes = "h'h '%m'm'";
         private readonly string _minutesSeconds = "%m'm '%s's'";
@@ -65,12 +65,12 @@ namespace Qualavo.Mobile.Shared
 
                 while (startIndex < AllClocks.Count)
                 {
-                    var clockOut = AllClocks.Where((punch, index) => index >= startIndex && punch.Type == GetPinInfoResponse.ClockTypeEnum.ClockOut).FirstOrDefault();
+                    var clockOut = AllClocks.Where((punch, index) => index >= startIndex && punch.Type == GetPinInfoResponse.ClockTypeEnum.Out).FirstOrDefault();
                     if (clockOut == null) break;
 
                     startIndex = AllClocks.IndexOf(clockOut) + 1;
 
-                    var correspondingClockIn = AllClocks.Where((punch, index) => index >= startIndex && punch.Type == GetPinInfoResponse.ClockTypeEnum.ClockIn && punch.IsStatusCheck == false).FirstOrDefault();
+                    var correspondingClockIn = AllClocks.Where((punch, index) => index >= startIndex && punch.Type == GetPinInfoResponse.ClockTypeEnum.In && punch.IsStatusCheck == false).FirstOrDefault();
                     if (correspondingClockIn == null) break;
 
                     timeOnPost += clockOut.TimeUtc!.Value - correspondingClockIn.TimeUtc!.Value;

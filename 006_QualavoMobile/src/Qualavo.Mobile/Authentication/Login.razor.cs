@@ -875,10 +875,10 @@ namespace Qualavo.Mobile.Authentication
 
                         await LoggedIn.InvokeAsync();
                         break;
-                    case LoginResultEnum.TakeoverPinRequired:
+                    case LoginResultEnum.InvalidPinTakeoverPossible:
                         TakeoverPin.Item1 = true;
                         break;
-                    case LoginResultEnum.TakeoverOptions:
+                    case LoginResultEnum.TakeoverSelect:
                         ShowTakeoverSelect = TakeoverPin.Item2.IsValid && ShowTakeoverInfo;
                         TakeoverSchedules = result.TakeoverSchedules;
 
@@ -896,17 +896,17 @@ namespace Qualavo.Mobile.Authentication
                             }
                         }
                         break;
-                    case LoginResultEnum.TakeoverPinInvalid:
+                    case LoginResultEnum.InvalidPinTakeoverFailed:
                         TakeoverFailed = true;
                         break;
-                    case LoginResultEnum.TakeoverInvalid:
+                    case LoginResultEnum.InvalidPinTakeoverNoLongerPossible:
                         await DialogService.LoginFailedAlertAsync("It is no longer possible to take over this shift");
                         TakeoverFailed = true;
                         break;
                     case LoginResultEnum.MultipleSchedules:
                         EmployeeSchedules = result.EmployeeSchedules;
                         break;
-                    case LoginResultEnum.OutOfRange:
+                    case LoginResultEnum.GpsOutOfBounds:
                         ShiftGpsLocationInfo = result.Gps;
                         IsOutOfRange = true;
                         EmployeeSchedules = null;
@@ -948,7 +948,7 @@ namespace Qualavo.Mobile.Authentication
             {
                 switch (await PermissionCheck.CheckLocationInUsePermissionAsync())
                 {
-                    case PermissionStatusEnum.NotDetermined:
+                    case PermissionStatusEnum.Unknown:
                     case PermissionStatusEnum.Denied:
                         if (ShowPermissionsExplanationWindow)
                         {

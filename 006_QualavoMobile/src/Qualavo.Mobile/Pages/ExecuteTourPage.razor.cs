@@ -14,16 +14,14 @@ using Plugin.NFC;
 using Qualavo.Mobile.Components;
 using Qualavo.Mobile.MauiPages;
 using Qualavo.Mobile.Shared;
-using Qualavo.Mobile.Shared.Constants;
 using Qualavo.Mobile.Shared.Extensions;
+using Qualavo.Mobile.Shared.Lists;
 using Qualavo.Mobile.Shared.Modals;
 using Qualavo.Mobile.Shared.Models.Enums;
 using Qualavo.Mobile.Shared.Models.Tours;
 using Qualavo.Mobile.Shared.Services;
 using Qualavo.Mobile.Shared.Services.Interfaces;
-using Qualavo.Mobile.Shared.Updates.Services;
 using Qualavo.Mobile.Shared.ViewModels;
-using Qualavo.Mobile.Shared.ViewModels.ValidatedViewModel;
 using Telerik.Blazor.Components;
 using Color = Microsoft.Maui.Graphics.Color;
 
@@ -364,7 +362,7 @@ public class ExecuteTourPage : BaseVMComponent<ExecuteTourPageViewModel>
                 builder.OpenComponent<TelerikButton>(88);
                 builder.AddComponentParameter(89, "Class", "btn-primary-alt float-end");
                 builder.AddComponentParameter(90, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ShowScanner));
-                builder.AddComponentParameter(91, "Visible", ViewModel.TourRoute?.Tags?.Any(t => t.TagType == TagType.QrCode) ?? false);
+                builder.AddComponentParameter(91, "Visible", ViewModel.TourRoute?.Tags?.Any(t => t.TagType == TagType.Qrcode) ?? false);
                 builder.AddAttribute(92, "ChildContent", new RenderFragment(content =>
                     content.AddMarkupContent(93, "<img class=\"me-2 icon\" style=\"margin-top: -3px;\" src=\"images/qrCode.svg\" b-bozznnns9v>QR Code")));
                 builder.CloseComponent();
@@ -476,7 +474,7 @@ public class ExecuteTourPage : BaseVMComponent<ExecuteTourPageViewModel>
             builder.OpenComponent<TourCompletionModal>(150);
             builder.AddComponentParameter(151, "IsVisible", ViewModel.Completing);
             builder.AddComponentParameter(152, "OnClose", EventCallback.Factory.Create(this,
-                ViewModel.TourCompletionType == TourCompletionType.Completed
+                ViewModel.TourCompletionType == TourCompletionType.Success
                     ? new Action(() => ViewModel.NavigateBackToTours())
                     : new Action(() => ViewModel.Completing = false)));
             builder.AddComponentParameter(153, "TourName", TourName);
@@ -529,7 +527,7 @@ public class ExecuteTourPage : BaseVMComponent<ExecuteTourPageViewModel>
                     ViewModel.ShowScanOverrideModal = false;
                 }));
                 builder.AddComponentParameter(180, "TourName", "QA: " + TourName);
-                builder.AddComponentParameter(181, "TourCompletionType", TourCompletionType.ScanOverride);
+                builder.AddComponentParameter(181, "TourCompletionType", TourCompletionType.Qa);
                 builder.AddComponentParameter(182, "IncompleteCheckpoints", ViewModel.TourRoute?.Tags.Where(tag => !tag.IsCompleted).ToList());
                 builder.AddComponentParameter(183, "CheckpointSelected", EventCallback.Factory.Create<Tag>(this, tag => ViewModel.ProcessTagContent(tag?.TagContents)));
                 builder.CloseComponent();

@@ -47,8 +47,8 @@ public partial class PositionDetails : ComponentBase
         PostStatus switch
         {
             PostStatusEnum.Incident => "secondaryStatus",
-            PostStatusEnum.OnSite => "primaryStatus",
-            PostStatusEnum.Completed or
+            PostStatusEnum.ClockedIn => "primaryStatus",
+            PostStatusEnum.ClockedOut or
                 PostStatusEnum.CheckedIn => "successStatus",
             _ => "dangerStatus"
         };

@@ -26,7 +26,7 @@ public class DynamicQuestionService : IDynamicQuestionService
         { PhoneType, () => new PhoneNumberTagQuestion() },
         { IncidentType, () => new IncidentTypeTagQuestion() },
         { TextAreaType, () => new TextBlockTagQuestion() },
-        { TextAreaPlaceholderType, () => new TextBlockTagQuestion(hasPlaceholder: true) },
+        { TextAreaPlaceholderType, () => new TextBlockTagQuestion(shouldUsePlaceholder: true) },
         { DateTimeType, () => new DateTimeTagQuestion(DateTime.Now) },
         { MoneyType, () => new NumericTagQuestion() },
         { BooleanType, () => new BooleanTagQuestion(BooleanTagType.Switch) },

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Qualavo.Mobile.Components;
+using Qualavo.Mobile.Shared.ViewModels;
 using System.Threading.Tasks;
 
 namespace Qualavo.Mobile.QA

@@ -113,7 +113,7 @@ public partial class  IncidentReport : Qualavo.Mobile.BaseViewModel
         {
             IsBusy = true;
 
-            var pinInfo = await GuardInfoService.GetPinInfoAsync(force: false);
+            var pinInfo = await GuardInfoService.GetPinInfoAsync(forceReload: false);
             var template = pinInfo is null
                 ? null
                 : await GuardInfoService.GetIncidentTemplate(pinInfo.ClientId);

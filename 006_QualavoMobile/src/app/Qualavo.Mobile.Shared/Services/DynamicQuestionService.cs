@@ -5,6 +5,9 @@ using Qualavo.Mobile.Shared.Models.Tours;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.Logging.Abstractions;
 
+// Kept out of the build: 010 declares Qualavo.Mobile.Shared.Services.IDynamicQuestionService, which the callers and
+// Qualavo.Mobile.Services.DynamicQuestionService use; this older shape needs DynamicQuestionFilter, which exists nowhere.
+#if false
 namespace Qualavo.Mobile.Shared.Services;
 
 public interface IDynamicQuestionService
@@ -22,3 +25,4 @@ public interface IDynamicQuestionService
     IEnumerable<string> GetRequiredSlugs(DynamicQuestionFilter filter = default);
     bool HasCheckpointScanData(IEnumerable<ITagQuestion> questions);
 }
+#endif

@@ -37,7 +37,7 @@ namespace Qualavo.Mobile.Shared.Lists
             if (AvailableTour != null)
             {
                 bool isOver = (AvailableTour.EndTimeLocal.HasValue && AvailableTour.EndTimeLocal < DateTime.Now)
-                              || AvailableTour.Status == TourStatus.Finished;
+                              || AvailableTour.Status == TourStatus.Completed;
 
                 if (isOver)
                 {
@@ -59,7 +59,7 @@ namespace Qualavo.Mobile.Shared.Lists
                     __builder.OpenElement(17, "label");
                     __builder.AddAttribute(18, "class", "float-start tourLabel pt-4px");
                     __builder.AddAttribute(19, ScopeId);
-                    __builder.AddContent(20, AvailableTour.Status == TourStatus.Finished ? "Finished" : "Expired");
+                    __builder.AddContent(20, AvailableTour.Status == TourStatus.Completed ? "Finished" : "Expired");
                     __builder.AddContent(21, " at ");
                     __builder.AddContent(22, AvailableTour.EndTimeLocal.GetValueOrDefault(DateTime.Now).ToString("hh:mm tt"));
                     __builder.CloseElement();
@@ -143,7 +143,7 @@ namespace Qualavo.Mobile.Shared.Lists
                 __builder.CloseElement();
 
                 bool canStillRun = AvailableTour != null
-                                   && AvailableTour.Status != TourStatus.Finished
+                                   && AvailableTour.Status != TourStatus.Completed
                                    && AvailableTour.EndTimeLocal.GetValueOrDefault(DateTime.Now) > DateTime.Now;
 
                 if (canStillRun)

@@ -20,7 +20,7 @@ namespace Qualavo.Mobile.Questions
 
         private IEnumerable<IncidentTypeItem> IncidentTypes =>
             IncidentCategories != null && TagQuestion?.Answer?.Value?.IncidentCategoryId is not null
-                ? IncidentCategories.FirstOrDefault(cat => cat.Id == TagQuestion.Answer.Value.IncidentCategoryId)?.Types ?? Array.Empty<IncidentTypeItem>()
+                ? IncidentCategories.FirstOrDefault(cat => cat.Id == TagQuestion.Answer.Value.IncidentCategoryId)?.Types as IEnumerable<IncidentTypeItem> ?? Array.Empty<IncidentTypeItem>()
                 : Array.Empty<IncidentTypeItem>();
 
         [Inject] private IGuardInfoService GuardInfoService { get; set; } = null!;
