@@ -1,4 +1,10 @@
 using System.Collections.Concurrent;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Logging;
+using Qualavo.GuardTours.Contract.GetAvailableToursBySchedule;
+using Qualavo.Mobile.Shared.Extensions;
+using Qualavo.Mobile.Shared.Services;
+using Qualavo.Mobile.Shared.Services.Interfaces;
 using Serilog.Context;
 using Serilog.Events;
 
@@ -23,19 +29,22 @@ namespace Qualavo.Mobile.BasePages
         protected IGuardInfoService? GuardInfoService { get; set; }
 
         [Inject]
-        protected IEventService? EventService { get; set; }
-
-        [Inject]
         protected ILogger<Tours>? Logger { get; set; }
 
         [Inject]
         protected IDynamicQuestionService? DynamicQuestionService { get; set; }
 
         [Inject]
-        protected IBackgroundService? BackgroundService { get; set; }
+        protected IBackgroundTaskService? BackgroundService { get; set; }
 
         [Inject]
         protected IConnectivityService? ConnectivityService { get; set; }
+
+        [Inject]
+        protected IToursService? ToursService { get; set; }
+
+        [Inject]
+        protected ITourCacheService? TourCacheService { get; set; }
 
         protected override async Task OnInitializedAsync()
         {
@@ -44,18 +53,18 @@ namespace Qualavo.Mobile.BasePages
 
             if (incidentDraft is not null)
             {
-                Navigation.NavigateTo("/incidentreport");
+                NavigationManager.NavigateTo("/Incident");
                 return;
             }
 
-            var activeTour = await GuardInfoService.GetActiveTour();
+            var activeTour = TourCacheService.ActiveTour;
             if (activeTour != null)
             {
-                Navigation.NavigateTo("/workingtour");
+                NavigationManager.NavigateTo($"executeTour/{Uri.EscapeDataString(activeTour.Name)}/{activeTour.TourRouteId}/{activeTour.TourId}/{(activeTour.TourStartDate ?? DateTime.Now):yyyyMMddHHmmss}");
                 return;
             }
 
-            var nextTour = await GuardInfoService.GetNextTour();
+            var nextTour = await GetNextTour();
             if (nextTour == null)
             {
                 ShowShiftInactive();
@@ -84,7 +93,7 @@ namespace Qualavo.Mobile.BasePages
                 return;
             }
 
-            var nextTour = await GuardInfoService.GetNextTour();
+            var nextTour = await GetNextTour();
             if (nextTour is null)
             {
                 ShowShiftInactive();
@@ -94,7 +103,7 @@ namespace Qualavo.Mobile.BasePages
 
         private async Task MonitorShiftIfNoTour()
         {
-            if ((await GuardInfoService.GetNextTour()) is null && !_isShiftInactive)
+            if ((await GetNextTour()) is null && !_isShiftInactive)
             {
                 _shiftMonitoringCts = new CancellationTokenSource();
                 _ = MonitorShift(_shiftMonitoringCts.Token);
@@ -115,7 +124,7 @@ namespace Qualavo.Mobile.BasePages
                     return;
                 }
 
-                var nextTour = await GuardInfoService.GetNextTour();
+                var nextTour = await GetNextTour();
                 if (nextTour is not null)
                 {
                     TourId = nextTour.TourId;
@@ -126,6 +135,10 @@ namespace Qualavo.Mobile.BasePages
                 }
             }
         }
+
+        // The next tour is the earliest of the upcoming tours the tours service holds for the schedule.
+        private async Task<TourAvailableV2?> GetNextTour() =>
+            (await ToursService.GetUpcomingToursAsync()).OrderBy(tours => tours.Key).FirstOrDefault()?.FirstOrDefault();
 
         private void ShowShiftInactive()
         {

@@ -1,0 +1,28 @@
+using Qualavo.Mobile.Services;
+
+namespace Qualavo.Mobile.Shared.ViewModels;
+
+/// <summary>
+/// Base of the pages that run a tour: the busy state (from <see cref="Qualavo.Mobile.BaseViewModel"/>), the tour in hand
+/// and the temporary files the page leaves behind, cleared when the page is disposed.
+/// </summary>
+public class TourRouteCharactersViewModel : Qualavo.Mobile.BaseViewModel, IDisposable
+{
+    protected Guid? TourId { get; set; }
+
+    protected FileService FileService { get; } = new();
+
+    protected virtual void Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            TourId = null;
+        }
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
