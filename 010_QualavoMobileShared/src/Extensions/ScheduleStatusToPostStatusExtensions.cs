@@ -8,14 +8,14 @@ public static class ScheduleStatusToPostStatusExtensions
 
   private static readonly Dictionary<ScheduleStatusType, PostStatusEnum> ScheduleStatusToPostStatusMap = new()
   {
-    { ScheduleStatusType.Current, PostStatusEnum.OpenPost},
-    { ScheduleStatusType.Future, PostStatusEnum.Upcoming},
+    { ScheduleStatusType.OpenPost, PostStatusEnum.OpenPost},
+    { ScheduleStatusType.Upcoming, PostStatusEnum.Upcoming},
     { ScheduleStatusType.ClockedOut, PostStatusEnum.ClockedOut},
-    { ScheduleStatusType.ClockOutEarly, PostStatusEnum.EarlyClockOut},
-    { ScheduleStatusType.ClockOutMissed, PostStatusEnum.MissedClockOut},
-    { ScheduleStatusType.CheckInMissed, PostStatusEnum.MissedCheckIn},
+    { ScheduleStatusType.EarlyClockOut, PostStatusEnum.EarlyClockOut},
+    { ScheduleStatusType.MissedClockOut, PostStatusEnum.MissedClockOut},
+    { ScheduleStatusType.MissedStatusCheck, PostStatusEnum.MissedCheckIn},
     { ScheduleStatusType.Tardy, PostStatusEnum.Tardy},
-    { ScheduleStatusType.CheckedIn, PostStatusEnum.ClockedIn},
+    { ScheduleStatusType.ClockedIn, PostStatusEnum.ClockedIn},
   };
 
   public static PostStatusEnum? ToPostStatus(this ScheduleStatusType scheduleStatus)

@@ -170,17 +170,17 @@ public partial class QuestionModalViewModel : BaseIncidentFileViewModel
 
         if (CurrentTagQuestionTask.TaskFiles?.Any() == true)
         {
-            foreach (var tf in CurrentTagQuestionTask.TaskFiles.Where(tf => tf.FileContent.Length > 0))
+            foreach (var tf in CurrentTagQuestionTask.TaskFiles.Where(tf => tf.Item2.Length > 0))
             {
                 Files.Add(new IncidentFileDto
                 {
                     InternalId = Guid.NewGuid().ToString(),
-                    FileContent = tf.FileContent,
-                    Filename = tf.Filename,
-                    ImageTagSrc = "data:image/jpeg;base64," + Convert.ToBase64String(tf.FileContent)
+                    FileContent = tf.Item2,
+                    Filename = tf.Item1,
+                    ImageTagSrc = "data:image/jpeg;base64," + Convert.ToBase64String(tf.Item2)
                 });
             }
-            await Task.WhenAll(CurrentTagQuestionTask.TaskFiles.Where(tf => tf.FileContent.Length == 0).Select(tf => LoadPhoto(tf.Item1)));
+            await Task.WhenAll(CurrentTagQuestionTask.TaskFiles.Where(tf => tf.Item2.Length == 0).Select(tf => LoadPhoto(tf.Item1)));
 
         }
     }

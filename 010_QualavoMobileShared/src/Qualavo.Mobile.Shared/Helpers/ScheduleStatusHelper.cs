@@ -1,4 +1,4 @@
-using Qualavo.Mobile.Api.Contract.IvrWeb.GetPinInfoResponse;
+using static Qualavo.Mobile.Api.Contract.IvrWeb.GetPinInfoResponse;
 using Qualavo.Mobile.Shared.Models;
 using System;
 using ScheduleStatusType = Qualavo.Mobile.Api.Contract.IvrWeb.GetPinInfoResponse.ScheduleClass.ScheduleStatusType;
@@ -20,21 +20,20 @@ namespace Qualavo.Mobile.Shared.Helpers
 
             switch (pinInfo.ScheduleStatus)
             {
-                case ScheduleStatusType.AwaitingClockIn:
+                case ScheduleStatusType.OpenPost:
                     return pinInfo.ClockLastTimeLocal is not null
                         && pinInfo.ClockLastType == ClockTypeEnum.Out
                             ? pinInfo.ClockLastIsStatusCheck && DateTime.UtcNow > pinInfo.NextCheckInTimeUtc
                             : true;
                 case ScheduleStatusType.ClockedIn:
-                case ScheduleStatusType.OnSite:
                     return pinInfo.ClockLastTimeLocal is not null || pinInfo.ClockLastType == ClockTypeEnum.In;
-                case ScheduleStatusType.OffSite:
+                case ScheduleStatusType.ClockedOut:
                     return pinInfo.ClockLastTimeLocal is not null || pinInfo.ClockLastType == ClockTypeEnum.Out;
-                case ScheduleStatusType.Scheduled:
-                case ScheduleStatusType.Cancelled:
-                case ScheduleStatusType.MissedClockIn:
+                case ScheduleStatusType.Upcoming:
+                case ScheduleStatusType.Canceled:
+                case ScheduleStatusType.Tardy:
                     return pinInfo.ClockLastTimeLocal is not null;
-                case ScheduleStatusType.CheckedIn:
+                case ScheduleStatusType.MissedStatusCheck:
                     return pinInfo.NextCheckInTimeUtc is not null
                         ? DateTime.UtcNow < pinInfo.NextCheckInTimeUtc
                         : true;

@@ -90,7 +90,7 @@ public class TourDataHelper : ITourDataHelper
             TourRouteId = availableTour.TourRouteId,
             TourStartDate = availableTour.StartTimeLocal,
             TourRequiredCompletionDate = availableTour.EndTimeLocal,
-            Status = availableTour.Status == TourStatus.Undefined ? GuardTours.Contract.Model.TourStatus.Created : (GuardTours.Contract.Model.TourStatus)availableTour.Status,
+            Status = availableTour.Status == TourStatus.Unknown ? GuardTours.Contract.Model.TourStatus.Created : (GuardTours.Contract.Model.TourStatus)availableTour.Status,
             Name = availableTour.TourRouteName,
             StartingPoint = availableTour.StartingPoint
         };
@@ -108,7 +108,7 @@ public class TourDataHelper : ITourDataHelper
         {
             expectedTours = new ExpectedTours
             {
-                Days = serverTour.MatchedExpectedTour.Days,
+                Days = (GuardTours.Contract.Model.TourDayOfWeek)serverTour.MatchedExpectedTour.Days,
                 StartTimeLocal = serverTour.MatchedExpectedTour.StartTimeLocal.ToShortTimeString(),
                 EndTimeLocal = serverTour.MatchedExpectedTour.EndTimeLocal.ToShortTimeString()
             };
@@ -129,7 +129,7 @@ public class TourDataHelper : ITourDataHelper
             Tags = new List<Tag>(),
             ExpectedTours = serverTour.Route.ExpectedTours.Select(et => new ExpectedTours
             {
-                Days = et.Days,
+                Days = (GuardTours.Contract.Model.TourDayOfWeek)et.Days,
                 StartTimeLocal = et.StartTimeLocal.ToShortTimeString(),
                 EndTimeLocal = et.EndTimeLocal.ToShortTimeString()
             }).ToArray()
@@ -165,7 +165,7 @@ public class TourDataHelper : ITourDataHelper
             Id = checkpoint.Id,
             Name = checkpoint.Name,
             TagContents = checkpoint.Id.ToString(),
-            TagType = checkpoint.Type == CheckpointType.QrCode ? TagType.QrCode : TagType.RfidChip,
+            TagType = checkpoint.Type == CheckpointType.QrCode ? TagType.Qrcode : TagType.Nfc,
             Questions = checkpoint.Tasks.Select(task => new TagQuestionDto
             {
                 Id = task.Id,
@@ -192,7 +192,7 @@ public class TourDataHelper : ITourDataHelper
             {
                 question.CompletionDateLocal = task.CompletionDateLocal;
                 question.SkipReason = task.SkipReason;
-                question.Status = task.Status;
+                question.Status = (TagQuestionStatus)task.Status;
                 question.TaskComments = task.TaskComments;
                 question.CheckpointTaskFiles = task.CheckpointTaskResultFiles.Select(f => new GetAvailableToursByScheduleResponse.CheckpointTaskFile
                 {
@@ -223,7 +223,7 @@ public class TourDataHelper : ITourDataHelper
             Tags = tourRoute.Checkpoints.Select(CreateTagFromCheckpoint).ToList(),
             ExpectedTours = tourRoute.ExpectedTours.Select(et => new ExpectedTours
             {
-                Days = et.Days,
+                Days = (GuardTours.Contract.Model.TourDayOfWeek)et.Days,
                 StartTimeLocal = et.StartTimeLocal.ToShortTimeString(),
                 EndTimeLocal = et.EndTimeLocal.ToShortTimeString()
             }).ToArray()
@@ -309,7 +309,7 @@ public class TourDataHelper : ITourDataHelper
             
         return new GuardTours.Contract.Common.ExpectedTours
         {
-            Days = tourRoute.MatchedExpectedTour.Days,
+            Days = (TourDayOfWeek)tourRoute.MatchedExpectedTour.Days,
             StartTimeLocal = TimeOnly.Parse(tourRoute.MatchedExpectedTour.StartTimeLocal),
             EndTimeLocal = TimeOnly.Parse(tourRoute.MatchedExpectedTour.EndTimeLocal)
         };
@@ -366,7 +366,7 @@ public class TourDataHelper : ITourDataHelper
                     TaskComments = task.TaskComments,
                     CheckpointTaskResultFiles = checkpointTaskResultFiles,
                     CompletionDateLocal = task.CompletionDateLocal,
-                    Status = task.Status
+                    Status = (CheckpointTaskStatus)task.Status
                 });
             }
         }

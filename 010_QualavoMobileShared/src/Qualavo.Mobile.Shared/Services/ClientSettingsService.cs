@@ -75,6 +75,7 @@ namespace Qualavo.Mobile.Shared.Services
             _dependencyService.Register<IGuardToursApiClientSettings>(settings);
             _apiClientSettings.BaseUrl = mobileSettings.GuardToursBaseUrl;
             _apiClientSettings.Tenant = mobileSettings.Tenant;
+            _apiClientSettings.ApiVersion = settings.ApiVersion;
             _dependencyService.Register(mobileSettings);
             _provider.UpdateSettings(mobileSettings);
         }

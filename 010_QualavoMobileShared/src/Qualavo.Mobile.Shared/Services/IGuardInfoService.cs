@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Qualavo.Mobile.Api.Contract.Incident;
 using Qualavo.Mobile.Api.Contract.IvrWeb;
-using Qualavo.Mobile.Api.Contract.Reports;
 using Qualavo.Mobile.Api.Contract.Template;
 using Qualavo.Mobile.Shared.Models;
 
@@ -23,7 +22,7 @@ namespace Qualavo.Mobile.Shared.Services
         Task<(IEnumerable<GetBroadcastMessagesForMobileResponse.AudioBroadcastForMobile> audioBroadcasts, IEnumerable<GetBroadcastMessagesForMobileResponse.VideoBroadcastForMobile> videoBroadcasts)> GetIncidentBroadcasts();
         Task<GetIncidentTemplateResponse> GetIncidentTemplate(int clientId);
         System.EventHandler<PinInfo> PinInfoChanged { get; set; }
-        Task<(string locationName, List<string> post)> GetPostOrdersAsync(int workOrderId);
+        Task<(string siteInstructions, List<string> postOrders)> GetPostOrdersAsync(int workOrderId);
         void SaveIncidentDraft(IncidentDraft incidentDraft);
         IncidentDraft GetIncidentDraft();
         void SaveManagerVisitDraft(ManagerVisit managerVisit);

@@ -95,5 +95,8 @@ namespace Qualavo.Mobile.Shared.Services
                 return null;
             }
         }
+
+        private void LogInfo(LocationInfo? locationInfo) =>
+            _logger.LogDebug("Location {latitude}, {longitude} with accuracy {accuracy}m.", locationInfo?.Latitude, locationInfo?.Longitude, locationInfo?.GpsAccuracy);
     }
 }

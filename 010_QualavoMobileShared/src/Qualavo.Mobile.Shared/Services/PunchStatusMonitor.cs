@@ -169,7 +169,7 @@ namespace Qualavo.Mobile.Shared.Services
                 // check to see if the the workorder was updated
                 if (detail.WorkOrderHasChanged)
                 {
-                    WorkOrderChanged?.Invoke(detail.PunchResult == Qualavo.Events.Punch.MobileSessionPunchEvent.PunchResultEnum.Success);
+                    WorkOrderChanged?.Invoke(detail.PunchResult == Qualavo.Events.Punch.MobileSessionPunchEvent.PunchResultEnum.Successful);
                 }
 
                 // check to see if there was a failure
@@ -177,7 +177,7 @@ namespace Qualavo.Mobile.Shared.Services
                 {
                     GpsInfo? gpsInfo = null;
                     // pull out the GPS info if it's available
-                    if (detail.PunchResult == Qualavo.Events.Punch.MobileSessionPunchEvent.PunchResultEnum.OutOfRangeError)
+                    if (detail.PunchResult == Qualavo.Events.Punch.MobileSessionPunchEvent.PunchResultEnum.Retryable)
                     {
                         if (detail.ExpectedLatitude.HasValue)
                         {
@@ -191,7 +191,7 @@ namespace Qualavo.Mobile.Shared.Services
                     }
 
                     string failureReason = detail.FailureReason;
-                    bool requiresLogin = detail.PunchResult == Qualavo.Events.Punch.MobileSessionPunchEvent.PunchResultEnum.InvalidSessionError
+                    bool requiresLogin = detail.PunchResult == Qualavo.Events.Punch.MobileSessionPunchEvent.PunchResultEnum.NonRetryable
                         || detail.FailureReason.Equals("No matching schedules found.");
                     failureReason += requiresLogin ? " Please log in again." : "";
 

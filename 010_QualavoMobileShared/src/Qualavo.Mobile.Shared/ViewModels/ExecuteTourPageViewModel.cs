@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;
@@ -480,7 +481,7 @@ public partial class ExecuteTourPageViewModel : BaseConnectivityViewModel
     private bool IsTagNextInOrder(Tag tag)
     {
         // if in linear mode, validate that we have scanned the checkpoints before
-        if (TourRoute.Order == CheckpointOrder.Linear)
+        if (TourRoute.Order == CheckpointOrder.Sequential)
         {
             var uncompletedTag = TourRoute.Tags.FirstOrDefault(t => !t.ScannedTimeLocal.HasValue);
             if (uncompletedTag is not null && !uncompletedTag.Equals(tag))
@@ -521,39 +522,45 @@ public partial class ExecuteTourPageViewModel : BaseConnectivityViewModel
 
             if (foundTag.Questions != null)
             {
-                IEnumerable<QuestionModal.QuestionModel> currentQuestions = foundTag.Questions.Select(question =>
-                    QuestionTransformConfiguration.QuestionTransformLookup[question.QuestionType](question,
-                        $"{question.Id}"));
+                // the task questions that SetActiveTag had IDynamicQuestionService build from the tag's TagQuestionDtos
+                IEnumerable<ITagQuestion> currentQuestions = QuestionModalVM.Questions ?? new ObservableCollection<ITagQuestion>();
                 
                 currentQuestions.ToList().ForEach(q =>
                 {
                     if (skipped)
                     {
-                        q.AnswerValue = Constants.SystemOverrideText;
+                        q.ResetAnswer();
                         q.AnsweredDateTime = DateTime.Now;
                         foreach (var childQuestion in q.ChildQuestions)
                         {
-                            childQuestion.AnswerValue = null;   
+                            childQuestion.DefaultValue = Constants.SystemOverrideText;
                         }
                     }
                     else
                     {
-                        q.SkipQuestion();   
+                        q.ResetAnswer();
                     }
                 });
 
-                QuestionModalVM.Questions = currentQuestions.ToList();
+                QuestionModalVM.Questions = new ObservableCollection<ITagQuestion>(currentQuestions);
                 Tag.SetScannedTime(TourRoute.Tags.ToList(), foundTag);
+                if (skipped) UpdateQuestionDetails(foundTag);
             }
             else
             {
                 foundTag.ScannedTimeLocal = DateTime.Now;
-                foundTag.Status = TagStatus.Completed;
+                foundTag.Status = TagStatus.Scanned;
+            }
+
+            if (skipped)
+            {
+                foundTag.SkipReason = Constants.SystemOverrideText;
+                foundTag.Status = TagStatus.Skipped;
             }
 
             // sync data with api
-            var location = await _geolocationService.GetLocation();
-            foundTag.Location = $"{location.Latitude},{location.Longitude}";
+            var location = await _geolocationService.GetLocationAsync();
+            foundTag.Location = $"{location?.Latitude},{location?.Longitude}";
 
             await _dataSyncService.SyncTourProgress(TourRoute, _tourStart, !skipped);
 

@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Logging;
-using Qualavo.Mobile.Shared.Domain.Settings;
 using Qualavo.Mobile.Shared.Models;
 using Qualavo.Mobile.Shared.Services;
 using Qualavo.Mobile.Shared.Services.Interfaces;

@@ -7,8 +7,6 @@ using AutoMapper;
 using Microsoft.Extensions.Logging;
 using Qualavo.GuardTours.Contract.Common;
 using Qualavo.GuardTours.Contract.GetAvailableToursBySchedule;
-using Qualavo.GuardTours.Contract.UpdateTour;
-using Qualavo.Mobile.Api.Contract.Freeform;
 using Qualavo.Mobile.Shared.Extensions;
 using Qualavo.Mobile.Shared.Helpers.Interfaces;
 using Qualavo.Mobile.Shared.Models.Tours;
@@ -426,7 +424,7 @@ namespace Qualavo.Mobile.Services
 
         private async Task<bool> ShouldRetry(DataSyncException ex)
         {
-            return await ShouldRetry(new() { ex });
+            return await ShouldRetry(new List<DataSyncException> { ex });
         }
 
         private async Task<bool> ShouldRetry(List<DataSyncException> ex)

@@ -14,7 +14,7 @@ public class BroadcastsService : IBroadcastsService
         _storageService = storageService;
     }
     
-    public (List<AudioBroadcast> AudioBroadcasts, List<VideoBroadcast> VideoBroadcasts) GetIncompleteBroadcasts()
+    public (List<AudioBroadcast> audioBroadcasts, List<VideoBroadcast> videoBroadcasts) GetIncompleteBroadcasts()
     {
         var incompleteAudioBroadcasts = GetAudioBroadcasts(true);
         var incompleteVideoBroadcasts = GetVideoBroadcasts(true);

@@ -112,7 +112,7 @@ public class GuardInfoService : IGuardInfoService
                 Longitude = locationInfo.Longitude,
                 WorkOrderPin = _storageService.GetGuardPin(),
                 SessionUuid = _storageService.GetSessionUuid() ?? Guid.Empty,
-                SourceApplication = SourceApplication.Mobile
+                SourceApplication = SourceApplication.MobileApp
             }, new AuthToken { AccessToken = _storageService.GetAuthToken() });
         }
         catch (Exception e)
@@ -385,7 +385,7 @@ public class GuardInfoService : IGuardInfoService
         {
             response = await _qualavoMobileIvrWebClient.GetBroadcastMessagesForMobileAsync(
                 new AuthToken { AccessToken = _storageService.GetAuthToken() },
-                new GetBroadcastMessagesForMobileRequest { BroadcastTarget = BroadcastTarget.GuardIncident });
+                new GetBroadcastMessagesForMobileRequest { BroadcastTarget = BroadcastTarget.IncidentReports });
         }
         catch (Exception e)
         {

@@ -118,7 +118,7 @@ namespace Qualavo.Mobile.Shared.Services
             question.CheckpointTaskFiles ??= new();
             question.TaskFiles ??= new();
             var uploadedTaskFileNames = question.CheckpointTaskFiles?.Select(file => file.Filename) ?? new List<string>();
-            return question.TaskFiles?.Where(tf => !uploadedTaskFileNames.Contains(tf.fileName)) ?? Enumerable.Empty<(string TaskFile, byte[])>();
+            return question.TaskFiles?.Where(tf => !uploadedTaskFileNames.Contains(tf.Name)) ?? Enumerable.Empty<(string TaskFile, byte[])>();
         }
 
         public ExpectedTours GetMatchedExpectedTour(DateTime expectedTourDate, TourRoute? tourRoute)

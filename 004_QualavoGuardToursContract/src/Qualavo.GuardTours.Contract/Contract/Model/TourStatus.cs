@@ -10,6 +10,7 @@ public enum TourStatus
     Completed = 1 << 3,
     Canceled = 1 << 4,
     Upcoming = 1 << 5,
+    Reassigned = 1 << 6,
 
     All = Created | InProgress | Paused | Completed | Canceled | Upcoming,
 }

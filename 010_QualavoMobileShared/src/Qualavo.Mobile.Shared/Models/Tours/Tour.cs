@@ -24,6 +24,8 @@ namespace Qualavo.Mobile.Shared.Models.Tours
 
         public bool InProgress => Status == TourStatus.InProgress || Status == TourStatus.Reassigned;
 
+        public bool IsCompleted => TourRoute?.Tags?.All(t => t.IsCompleted) == true;
+
         public Guid TourRouteId { get; internal set; }
 
         public TourRoute TourRoute { get; set; }

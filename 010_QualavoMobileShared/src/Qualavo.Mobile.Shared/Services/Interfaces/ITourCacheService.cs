@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Qualavo.GuardTours.Contract.Common;
-using Mobile.Shared.Models.Tours;
-using Qualavo.GuardTours.Contract.GetAvailableToursAsList;
 using Qualavo.GuardTours.Contract.GetAvailableToursBySchedule;
 using Qualavo.Mobile.Shared.Models.Tours;
 using Qualavo.Mobile.Shared.Services;
