@@ -73,6 +73,7 @@ public class TourDataHelper : ITourDataHelper
         else if (appTour != null && appTour.TourRoute == null)
         {
             appTour.TourRoute = CreateTourRouteFromAvailableTour(availableTour, tourRoute, scheduleId);
+            appTour.TourRoute.TourId = appTour.TourId;
         }
             
         return appTour;
