@@ -1,6 +1,0 @@
-namespace Qualavo.Mobile.Shared.Extensions;
-
-public static class StringExtensions
-{
-    public static bool HasValue(this string? value) => !string.IsNullOrWhiteSpace(value);
-}
