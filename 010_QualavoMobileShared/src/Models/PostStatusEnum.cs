@@ -22,5 +22,6 @@ public enum PostStatusEnum
   [Description("Clocked In")]
   ClockedIn,
   [Description("Pending")]
-  Pending
+  Pending,
+  Incident
 }

@@ -224,7 +224,7 @@ public abstract class BaseTagQuestion<T> : ITagQuestion<T>, INotifyPropertyChang
     }
 
     private List<(string FileName, byte[] ImageBytes)> _taskFiles;
-    public List<(string FileName, byte[] ImageBytes)> TaskFiles
+    public List<(string, byte[])> TaskFiles
     {
         get => _taskFiles;
         set
