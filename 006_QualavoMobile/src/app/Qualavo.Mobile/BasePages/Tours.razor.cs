@@ -29,6 +29,9 @@ namespace Qualavo.Mobile.BasePages
         protected IGuardInfoService? GuardInfoService { get; set; }
 
         [Inject]
+        protected IEventService? EventService { get; set; }
+
+        [Inject]
         protected ILogger<Tours>? Logger { get; set; }
 
         [Inject]
