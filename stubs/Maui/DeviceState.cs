@@ -9,8 +9,7 @@ using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 using Plugin.LocalNotification;
 using Plugin.NFC;
-using SixLabors.ImageSharp;
-using SixLabors.ImageSharp.PixelFormats;
+using SkiaSharp;
 using ZXing.Net.Maui.Controls;
 
 namespace Qualavo.Stubs.Maui;
@@ -134,8 +133,10 @@ public static class DeviceState
             File.WriteAllBytes(path, image);
         else
         {
-            using var placeholder = new Image<Rgba32>(640, 480, Color.LightGray);
-            placeholder.SaveAsJpeg(path);
+            using var placeholder = new SKBitmap(640, 480);
+            placeholder.Erase(SKColors.LightGray);
+            using var file = File.Create(path);
+            placeholder.Encode(file, SKEncodedImageFormat.Jpeg, 75);
         }
         EndPhotoRequest(new FileResult(path, "image/jpeg"));
     }
