@@ -54,6 +54,7 @@ public static class MauiProgram
         services.AddSingleton<GuardToursApiClientSettings>();
         services.AddSingleton<IGuardToursApiClientSettings>(sp => sp.GetRequiredService<GuardToursApiClientSettings>());
         services.AddSingleton<Func<Uri, IWebsocketClient>>(_ => uri => new WebsocketClient(uri));
+        services.AddSingleton<Func<IQualavoHttpClient>>(_ => () => new QualavoHttpClient());
 
         services.AddSingleton<IQualavoDependencyService, QualavoDependencyService>();
         services.AddSingleton<IStorageService, StorageService>();
@@ -69,6 +70,9 @@ public static class MauiProgram
         services.AddSingleton<IStatusBarService, StatusBarService>();
         services.AddSingleton<IQualavoMobileSettingsProvider, QualavoMobileSettingsProvider>();
         services.AddSingleton<IClientSettingsService, ClientSettingsService>();
+        services.AddSingleton<IAuthenticationService, AuthenticationService>();
+        services.AddSingleton<IApiVersionService, ApiVersionService>();
+        services.AddSingleton<IBackgroundTaskService, BackgroundTaskService>();
         services.AddSingleton<ITokenProvider, TokenProvider>();
         services.AddSingleton<ITourClient, TourClient>();
         services.AddSingleton<IS3FileUploader, S3FileUploader>();

@@ -42,6 +42,12 @@ public class AutoMapperConfig
                 .ForMember(f => f.Extension, i => i.MapFrom(f => f.Filename.Substring(f.Filename.LastIndexOf('.'), f.Filename.Length - f.Filename.LastIndexOf('.'))))
                 .ForMember(f => f.Name, i => i.MapFrom(f => f.Filename.Substring(0, f.Filename.LastIndexOf('.'))));
 
+            // Login
+            cfg.CreateMap<VerifyPinAuthenticationResponse.EmployeeScheduleItem, EmployeeSchedule>();
+            cfg.CreateMap<VerifyPinAuthenticationResponse.TakeoverOptionItem, TakeoverSchedule>();
+            cfg.CreateMap<VerifyPinAuthenticationResponse.DestinationClass, GpsInfo>()
+                .ForMember(g => g.Tolerance, d => d.MapFrom(s => s.GpsToleranceMeters));
+
             // Dashboard
             cfg.CreateMap<ManagerVisit, SupervisorVisitPage>().ReverseMap();
             cfg.CreateMap<PinInfo, DashboardPage>()

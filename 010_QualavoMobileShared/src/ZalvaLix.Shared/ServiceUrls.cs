@@ -23,7 +23,7 @@ public static class ServiceUrls
          
          if (Environment == DevEnvironment)
          {
-            return "https://10.0.2.2:5005";
+            return System.Environment.GetEnvironmentVariable("QUALAVO_LOCAL_MOBILE_URL") ?? "https://10.0.2.2:5005";
          }
          
          return $"https://{Environment}.test-api2.service.example/mobile";
@@ -46,7 +46,7 @@ public static class ServiceUrls
          
          if (Environment == DevEnvironment)
          {
-            return $"http://10.0.2.2:50601";
+            return System.Environment.GetEnvironmentVariable("QUALAVO_LOCAL_GUARDTOURS_URL") ?? $"http://10.0.2.2:50601";
          }
          
          return $"https://{Environment}.test-api2.service.example/guard-tours";

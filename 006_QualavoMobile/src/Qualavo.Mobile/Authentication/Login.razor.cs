@@ -857,8 +857,8 @@ namespace Qualavo.Mobile.Authentication
                 var result = await AuthenticationService.Login(
                     provisioningInfo.CustomerKey,
                     UserName.Value,
-                    locationInfo.Latitude,
                     locationInfo.Longitude,
+                    locationInfo.Latitude,
                     CompanyDomain.Value,
                     SelectedScheduleId,
                     TakeoverId,
