@@ -179,6 +179,10 @@ public class MainLayout : LayoutComponentBase, IDisposable
             {
                 AppVersionExpirationAcknowledged = StorageService.GetAppVersionExpirationLastAcknowledged() > DateTime.Today;
                 BuildExpirationDate = versionExpirationDate.Value;
+                if (AppVersionExpirationAcknowledged && BuildExpirationDate.Value >= DateTime.Now)
+                {
+                    await LoadSettings();
+                }
             }
             else
             {

@@ -1,0 +1,129 @@
+using Microsoft.Extensions.DependencyInjection;
+using Qualavo.Mobile.Api.Client.Models;
+using Qualavo.Mobile.Shared;
+using Qualavo.Mobile.Shared.Models;
+using Qualavo.Mobile.Shared.Services;
+using Qualavo.Mobile.Shared.Services.Interfaces;
+using QualavoServer;
+
+namespace Qualavo.Mobile.Tests.Jobs;
+
+/// <summary>
+/// Provisioning, PIN login, sign out and the version expiration date (J1, J2, J19, J21) through the services as
+/// MauiProgram joins them, against the server stand-in started in-process.
+/// </summary>
+[Collection("Jobs")]
+public class LoginJobTests : IAsyncLifetime
+{
+    private const double Latitude = 40.7128, Longitude = -74.0060;
+    private readonly string _appData = Directory.CreateTempSubdirectory("qualavo-login").FullName;
+    private QualavoServerHost _server = null!;
+    private ServiceProvider _app = null!;
+
+    public async Task InitializeAsync()
+    {
+        _server = await QualavoServerHost.StartAsync(0, 0);
+        Environment.SetEnvironmentVariable("QUALAVO_APP_DATA", _appData);
+        Environment.SetEnvironmentVariable("QUALAVO_LOCAL_MOBILE_URL", _server.MobileBaseUrl);
+        Environment.SetEnvironmentVariable("QUALAVO_LOCAL_GUARDTOURS_URL", _server.GuardToursBaseUrl);
+        ServiceUrls.SetEnvironment(ServiceUrls.DevEnvironment);
+        _app = new ServiceCollection().RegisterServices().BuildServiceProvider();
+    }
+
+    public async Task DisposeAsync()
+    {
+        await _app.DisposeAsync();
+        await _server.DisposeAsync();
+        ServiceUrls.ResetEnvironment();
+        Directory.Delete(_appData, true);
+    }
+
+    private T Get<T>() where T : notnull => _app.GetRequiredService<T>();
+
+    private async Task<ProvisioningInfoResponse> Provision(string code = "ABC-D") => await Get<IClientSettingsService>().SetupMobileClient(code);
+
+    [Fact]
+    public async Task ProvisionedDeviceLogsInWithPinAndSignsOut()
+    {
+        var provisioning = await Provision();
+        var auth = Get<IAuthenticationService>();
+        var storage = Get<IStorageService>();
+
+        var result = await auth.Login(provisioning.CustomerKey, "1234", Longitude, Latitude, "ABC-D", null, null, "");
+
+        Assert.Equal(LoginResultEnum.Success, result.Status);
+        Assert.True(auth.IsAuthenticated());
+        Assert.True(Get<ApplicationStateService>().IsLoggedIn);
+        Assert.Equal(("ABC-D", provisioning.CustomerKey, "1234", true), (storage.GetCompanyDomain(), storage.GetCustomerKey(), storage.GetGuardPin(), storage.GetIsEmployee()));
+        Assert.Equal("Maria Lopez", (await Get<IGuardInfoService>().GetPinInfoAsync()).EmployeeName);
+        Assert.True(await auth.RefreshLogin(Latitude, Longitude));
+
+        auth.LogOut();
+
+        Assert.False(auth.IsAuthenticated());
+        Assert.False(Get<ApplicationStateService>().IsLoggedIn);
+        Assert.Null(storage.GetAuthToken());
+        Assert.Null(storage.GetGuardPin());
+        Assert.Equal("ABC-D", storage.GetCompanyDomain());
+    }
+
+    [Fact]
+    public async Task WrongPinIsRefusedAndNothingIsStored()
+    {
+        var provisioning = await Provision();
+        var auth = Get<IAuthenticationService>();
+        var storage = Get<IStorageService>();
+
+        var result = await auth.Login(provisioning.CustomerKey, "9999", Longitude, Latitude, "ABC-D", null, null, "");
+
+        Assert.Equal(LoginResultEnum.InvalidPin, result.Status);
+        Assert.False(auth.IsAuthenticated());
+        Assert.Null(storage.GetAuthToken());
+        Assert.Null(storage.GetCompanyDomain());
+        Assert.False(Get<ApplicationStateService>().IsLoggedIn);
+    }
+
+    [Fact]
+    public async Task SeveralSchedulesAreListedAndAFarOneNeedsTheGuardOnSite()
+    {
+        var provisioning = await Provision();
+        var auth = Get<IAuthenticationService>();
+
+        var result = await auth.Login(provisioning.CustomerKey, "2345", Longitude, Latitude, "ABC-D", null, null, "");
+
+        Assert.Equal(LoginResultEnum.MultipleSchedules, result.Status);
+        Assert.Equal(["Harbor Tower Garage", "Midtown Plaza"], result.EmployeeSchedules.Select(s => s.LocationName));
+        var midtown = result.EmployeeSchedules.Last().EmployeeScheduleId;
+
+        var away = await auth.Login(provisioning.CustomerKey, "2345", Longitude, Latitude, "ABC-D", midtown, null, "");
+
+        Assert.Equal(LoginResultEnum.GpsOutOfBounds, away.Status);
+        Assert.Equal((40.7580, -73.9855), (away.Gps.Latitude, away.Gps.Longitude));
+        Assert.InRange(away.Gps.Distance!.Value, 5000, 6000);
+        Assert.False(auth.IsAuthenticated());
+
+        var onSite = await auth.Login(provisioning.CustomerKey, "2345", -73.9855, 40.7580, "ABC-D", midtown, null, "");
+
+        Assert.Equal(LoginResultEnum.Success, onSite.Status);
+        Assert.Equal(midtown, Get<IStorageService>().GetEmployeeScheduleId());
+    }
+
+    [Fact]
+    public async Task NextExpirationDateIsTheEarliestDeprecationOfTheVersionsTheAppUses()
+    {
+        var today = DateOnly.FromDateTime(DateTime.Today);
+        var seed = _server.State.Seed;
+        seed.MobileApiVersions.Deprecated["5.0"] = today.AddDays(1);
+        seed.MobileApiVersions.Deprecated["6.0"] = today.AddDays(30);
+        seed.GuardToursApiVersions.Deprecated["4.0"] = today.AddDays(20);
+        seed.AppDeprecatedVersions[Get<IPlatformInfoService>().VersionNumber] = today.AddDays(10);
+        var versions = Get<IApiVersionService>();
+
+        Assert.Equal(today.AddDays(10).ToDateTime(TimeOnly.MinValue), await versions.GetNextApiExpirationDate());
+
+        seed.AppDeprecatedVersions.Clear();
+
+        Assert.Equal(today.AddDays(20).ToDateTime(TimeOnly.MinValue), await versions.GetNextApiExpirationDate());
+        Assert.Equal(today.AddDays(30).ToDateTime(TimeOnly.MinValue), await versions.GetMobileApiExpirationDate());
+    }
+}
