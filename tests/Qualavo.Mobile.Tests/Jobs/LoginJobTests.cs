@@ -4,7 +4,7 @@ using Qualavo.Mobile.Shared;
 using Qualavo.Mobile.Shared.Models;
 using Qualavo.Mobile.Shared.Services;
 using Qualavo.Mobile.Shared.Services.Interfaces;
-using QualavoServer;
+using Qualavo.Mobile.Tests.Helpers;
 
 namespace Qualavo.Mobile.Tests.Jobs;
 
@@ -12,36 +12,8 @@ namespace Qualavo.Mobile.Tests.Jobs;
 /// Provisioning, PIN login, sign out and the version expiration date (J1, J2, J19, J21) through the services as
 /// MauiProgram joins them, against the server stand-in started in-process.
 /// </summary>
-[Collection("Jobs")]
-public class LoginJobTests : IAsyncLifetime
+public class LoginJobTests : AppHarness
 {
-    private const double Latitude = 40.7128, Longitude = -74.0060;
-    private readonly string _appData = Directory.CreateTempSubdirectory("qualavo-login").FullName;
-    private QualavoServerHost _server = null!;
-    private ServiceProvider _app = null!;
-
-    public async Task InitializeAsync()
-    {
-        _server = await QualavoServerHost.StartAsync(0, 0);
-        Environment.SetEnvironmentVariable("QUALAVO_APP_DATA", _appData);
-        Environment.SetEnvironmentVariable("QUALAVO_LOCAL_MOBILE_URL", _server.MobileBaseUrl);
-        Environment.SetEnvironmentVariable("QUALAVO_LOCAL_GUARDTOURS_URL", _server.GuardToursBaseUrl);
-        ServiceUrls.SetEnvironment(ServiceUrls.DevEnvironment);
-        _app = new ServiceCollection().RegisterServices().BuildServiceProvider();
-    }
-
-    public async Task DisposeAsync()
-    {
-        await _app.DisposeAsync();
-        await _server.DisposeAsync();
-        ServiceUrls.ResetEnvironment();
-        Directory.Delete(_appData, true);
-    }
-
-    private T Get<T>() where T : notnull => _app.GetRequiredService<T>();
-
-    private async Task<ProvisioningInfoResponse> Provision(string code = "ABC-D") => await Get<IClientSettingsService>().SetupMobileClient(code);
-
     [Fact]
     public async Task ProvisionedDeviceLogsInWithPinAndSignsOut()
     {
@@ -112,7 +84,7 @@ public class LoginJobTests : IAsyncLifetime
     public async Task NextExpirationDateIsTheEarliestDeprecationOfTheVersionsTheAppUses()
     {
         var today = DateOnly.FromDateTime(DateTime.Today);
-        var seed = _server.State.Seed;
+        var seed = Server.State.Seed;
         seed.MobileApiVersions.Deprecated["5.0"] = today.AddDays(1);
         seed.MobileApiVersions.Deprecated["6.0"] = today.AddDays(30);
         seed.GuardToursApiVersions.Deprecated["4.0"] = today.AddDays(20);
