@@ -66,7 +66,7 @@ public partial class DeviceTestInfo
         // add Marker
         _ = await Marker.CreateAsync(jsRuntime, new MarkerOptions
         {
-            Position = await _gmap1.InteropObject.GetCenter(),
+            Position = currentLocation,
             Map = _gmap1.InteropObject,
             Draggable = true,
             Icon = new Icon

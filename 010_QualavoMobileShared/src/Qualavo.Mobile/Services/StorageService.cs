@@ -673,6 +673,7 @@ namespace Qualavo.Mobile.Services
         {
             Preferences.Remove(QaSessionKey);
             Preferences.Remove(QaEnvKey);
+            Preferences.Remove(QaSkipRequiredBroadcastsKey);
         }
         public bool IsQaSkippingRequiredBroadcasts()
         {
