@@ -128,7 +128,7 @@ public class MainLayout : LayoutComponentBase, IDisposable
 
             IsQaSession = StorageService.IsQaSessionActive();
             await LoadDashboard();
-            ConnectivityService.ConnectivityChanged += () => this.StateHasChanged();
+            ConnectivityService.ConnectivityChanged += () => InvokeAsync(StateHasChanged);
 
             DialogService.ToastCalled += DialogService_ToastCalled;
             ConnectivityService.TourUpdating += (bool updating) =>
