@@ -45,11 +45,11 @@ namespace Qualavo.Mobile.Shared.Validators.Rules
         public bool Check(ValidatableBoolPair<T> value) => !value.Item1 || !string.IsNullOrWhiteSpace(value.Item2.Value?.ToString());
     }
 
-    /// <summary>A tour and at least one of its checkpoints must be chosen.</summary>
+    /// <summary>The tour itself is optional ("Associated Tour (Optional)"); once one is chosen, at least one of its checkpoints must be.</summary>
     public record AssociatedTourCheckpointsRequiredRule : IValidationRule<AssociatedTourCheckpoints>
     {
         public string ValidationMessage { get; set; }
 
-        public bool Check(AssociatedTourCheckpoints value) => value?.TourId != null && value.CheckpointIds?.Any() == true;
+        public bool Check(AssociatedTourCheckpoints value) => value?.TourId == null || value.CheckpointIds?.Any() == true;
     }
 }

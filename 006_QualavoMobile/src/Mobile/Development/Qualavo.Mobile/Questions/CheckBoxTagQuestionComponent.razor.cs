@@ -78,6 +78,13 @@ public class CheckBoxTagQuestionComponent : ComponentBase
             return;
         }
 
+        // A checkbox outside a tour's task list (e.g. in an incident report) has no task to open: the click changes its answer.
+        if (!TaskSelected.HasDelegate)
+        {
+            TagQuestion.Answer.Value = !TagQuestion.Answer.Value.GetValueOrDefault();
+            return;
+        }
+
         TaskSelected.InvokeAsync(TagQuestion);
     }
 }
