@@ -30,9 +30,9 @@ public class IncidentJobTests : AppHarness
         return ui;
     }
 
-    private static IRenderedComponent<IncidentReport> Render(BunitContext ui)
+    private static IRenderedComponent<IncidentReport> Render(BunitContext ui, Guid? tourRouteId = null, Guid? checkpointId = null)
     {
-        var report = ui.Render<IncidentReport>();
+        var report = ui.Render<IncidentReport>(p => p.Add(r => r.TourRouteId, tourRouteId).Add(r => r.CheckpointId, checkpointId));
         report.WaitForState(() => report.FindAll(".question").Count > 0);
         return report;
     }
@@ -73,7 +73,12 @@ public class IncidentJobTests : AppHarness
     public async Task SubmittedIncidentReachesTheServerWithItsAnswersAndPhoto()
     {
         await using var ui = await LoggedInUi();
-        var report = Render(ui);
+        // as from a tour checkpoint's "Report an Incident" window
+        var (route, checkpoint) = (Guid.Parse("70000000-0000-4000-8000-000000000001"), Guid.Parse("c0000000-0000-4000-8000-000000000002"));
+        var report = Render(ui, route, checkpoint);
+        var tour = Question<AssociatedTourTagQuestion>(report, "associatedTour").Answer.Value;
+        Assert.Equal(route, tour.TourId);
+        Assert.Equal([checkpoint], tour.CheckpointIds);
         Answer(report);
         report.Find("input[type=checkbox]").Change(true);
         await report.FindAll(".question").Single(q => q.TextContent.Trim() == "Supervisor notified").ClickAsync(new());
