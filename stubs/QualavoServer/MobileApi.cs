@@ -342,7 +342,7 @@ public static class MobileApi
                 ClientLocation = new() { Id = site.Id, Name = site.Name, Address = site.Address, City = site.City, State = site.State, PostalCode = site.PostalCode },
                 ClientPosition = new() { Name = position.Name },
                 ClockLast = schedule.Clocks.LastOrDefault(),
-                AllClocks = schedule.Clocks.ToList(),
+                AllClocks = schedule.Clocks.AsEnumerable().Reverse().ToList(),
                 Employee = employee == null ? null : new() { Id = employee.Id, Name = employee.Name, Pin = employee.Pin, EmployeeUuid = employee.Uuid },
                 Schedule = new()
                 {

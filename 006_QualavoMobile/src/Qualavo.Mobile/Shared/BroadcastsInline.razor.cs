@@ -12,6 +12,7 @@ using Telerik.SvgIcons;
 
 namespace Qualavo.Mobile.Shared;
 
+[Route("/broadcasts")]
 public class BroadcastsInline : BroadcastsBase
 {
     private const string CssScope = "b-2qo05q0s21";

@@ -32,10 +32,12 @@ public class PinInfo
     public string EmployeeName { get; set; }
     public bool IsScheduleAmbiguous { get; set; }
     public bool IncidentOnly { get; set; }
+    public string InboundPhoneNumber { get; set; }
     public DateTime? EndDateUtc { get; set; }
     public DateTime? StartDateUtc { get; set; }
     public GetPinInfoResponse.ScheduleClass.ScheduleStatusType? ScheduleStatus { get; set; }
     public GetPinInfoResponse.ClockTypeEnum? ClockLastType { get; set; }
+    public GetPinInfoResponse.ClockClass ClockLast { get; set; }
     public bool ClockLastIsStatusCheck { get; set; }
     public bool AttendanceVerificationRequired { get; set; }
 }

@@ -200,7 +200,7 @@ namespace Qualavo.Mobile.Shared.Services
                     {
                         Title = detail.FailureTitle ?? "Error",
                         FailureReason = failureReason,
-                        ForceReauthentication = false,                       
+                        ForceReauthentication = requiresLogin,                       
                         GpsInfo = gpsInfo,
                     });
                 }
