@@ -162,7 +162,7 @@ public static class MobileApi
                 return Json.Result(Errors("punch", results.FirstOrDefault()?.ErrorMessage ?? "A punch is required."), Json.Camel, 400);
             }
 
-            return Json.Result(await Punch(host, SessionOf(http), request), Json.Camel);
+            return Json.Result(Punch(host, SessionOf(http), request, http.Response), Json.Camel);
         });
 
         api.MapGet("/incident/categories", () => Json.Result(new GetIncidentCategoriesResponse { Categories = seed.IncidentCategories }, Json.Camel));
@@ -364,8 +364,9 @@ public static class MobileApi
     /// employee or position whose site is in range, which moves the session there. In range it changes the schedule's
     /// status and sends PunchCreateEvent and ScheduleStatusChangeEvent to the schedule's subscribers (and
     /// MobileSessionPunchEvent to the session's when the work order changed); otherwise MobileSessionPunchEvent tells why.
+    /// The events go out once the response is sent, as the back end's event bus delivers them after accepting the punch.
     /// </summary>
-    private static async Task<MobileSessionPunchResponse> Punch(QualavoServerHost host, Session session, MobileSessionPunchRequest request)
+    private static MobileSessionPunchResponse Punch(QualavoServerHost host, Session session, MobileSessionPunchRequest request, HttpResponse httpResponse)
     {
         var state = host.State;
         var now = DateTime.UtcNow;
@@ -449,35 +450,38 @@ public static class MobileApi
         }
 
         var seed = state.Seed;
-        if (response.PunchResult == PunchResult.Successful)
+        httpResponse.OnCompleted(async () =>
         {
-            await host.Events.PublishEventAsync(EventSource, new PunchCreateEvent { ScheduleUuid = current.Uuid, Uuid = Guid.NewGuid(), Tenant = seed.Tenant, CustomerId = seed.CustomerId });
-            if (previous != next)
+            if (response.PunchResult == PunchResult.Successful)
             {
-                await host.Events.PublishEventAsync(EventSource, new ScheduleStatusChangeEvent
+                await host.Events.PublishEventAsync(EventSource, new PunchCreateEvent { ScheduleUuid = current.Uuid, Uuid = Guid.NewGuid(), Tenant = seed.Tenant, CustomerId = seed.CustomerId });
+                if (previous != next)
                 {
-                    ScheduleUuid = current.Uuid, ScheduleStatus = next.ToString(), PreviousScheduleStatus = previous.ToString(),
-                    Uuid = current.Uuid, Tenant = seed.Tenant, CustomerId = seed.CustomerId,
+                    await host.Events.PublishEventAsync(EventSource, new ScheduleStatusChangeEvent
+                    {
+                        ScheduleUuid = current.Uuid, ScheduleStatus = next.ToString(), PreviousScheduleStatus = previous.ToString(),
+                        Uuid = current.Uuid, Tenant = seed.Tenant, CustomerId = seed.CustomerId,
+                    });
+                }
+            }
+
+            if (response.PunchResult != PunchResult.Successful || workOrderChanged)
+            {
+                await host.Events.PublishEventAsync(EventSource, new MobileSessionPunchEvent
+                {
+                    SessionUuid = session.SessionUuid,
+                    PunchResult = (MobileSessionPunchEvent.PunchResultEnum)(int)response.PunchResult,
+                    PunchStatus = response.PunchResult.ToString(),
+                    ExpectedLatitude = response.ExpectedLatitude,
+                    ExpectedLongitude = response.ExpectedLongitude,
+                    GpsPunchToleranceMeters = response.GpsPunchToleranceMeters,
+                    FailureReason = response.FailureReason,
+                    FailureTitle = response.FailureTitle,
+                    WorkOrderHasChanged = workOrderChanged,
+                    Uuid = Guid.NewGuid(), Tenant = seed.Tenant, CustomerId = seed.CustomerId,
                 });
             }
-        }
-
-        if (response.PunchResult != PunchResult.Successful || workOrderChanged)
-        {
-            await host.Events.PublishEventAsync(EventSource, new MobileSessionPunchEvent
-            {
-                SessionUuid = session.SessionUuid,
-                PunchResult = (MobileSessionPunchEvent.PunchResultEnum)(int)response.PunchResult,
-                PunchStatus = response.PunchResult.ToString(),
-                ExpectedLatitude = response.ExpectedLatitude,
-                ExpectedLongitude = response.ExpectedLongitude,
-                GpsPunchToleranceMeters = response.GpsPunchToleranceMeters,
-                FailureReason = response.FailureReason,
-                FailureTitle = response.FailureTitle,
-                WorkOrderHasChanged = workOrderChanged,
-                Uuid = Guid.NewGuid(), Tenant = seed.Tenant, CustomerId = seed.CustomerId,
-            });
-        }
+        });
 
         return response;
     }

@@ -498,7 +498,7 @@ namespace Qualavo.Mobile.Pages
                     await AuthenticationService.RefreshLogin(location.Latitude, location.Longitude);
             }
 
-            ReInitializeDashboard();
+            await InvokeAsync(wasPunchSuccessful ? HandleClockResponse : InitializeDashboard);
         }
 
         private async void OnPunchFailed(PunchFailure failure)
@@ -533,7 +533,7 @@ namespace Qualavo.Mobile.Pages
 
         private async void ReInitializeDashboard()
         {
-            await InitializeDashboard();
+            await InvokeAsync(InitializeDashboard);
         }
 
         private async void ClockingStatusChangedEvent(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
