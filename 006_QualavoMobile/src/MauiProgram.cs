@@ -2,6 +2,7 @@ using AutoMapper;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using Plugin.LocalNotification;
 using Qualavo.GuardTours.Client;
 using Qualavo.Mobile.Api.Client;
 using Qualavo.Mobile.Api.Client.Helpers;
@@ -90,6 +91,8 @@ public static class MauiProgram
         services.AddSingleton<IPunchStatusMonitor, PunchStatusMonitor>();
         services.AddSingleton<IScheduleStatusMonitor, ScheduleStatusMonitor>();
         services.AddScoped<IQualavoNotificationService, QualavoNotificationService>();
+        // the tour reminders' action (id 100) on which QualavoNotificationService opens the tours page
+        LocalNotificationCenter.Current.RegisterCategoryList([new NotificationCategory(NotificationCategoryType.LocalReminder) { ActionList = [new NotificationAction(100) { Title = "Open Tours" }] }]);
         services.AddSingleton<ApplicationStateService>();
 
         services.AddScoped<HeaderViewModel>();

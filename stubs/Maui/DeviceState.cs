@@ -240,6 +240,10 @@ public static class DeviceState
     /// <summary>Local notifications shown in the notification drawer.</summary>
     public static IList<NotificationRequest> ShownNotifications => ((NotificationServiceImplementation)LocalNotificationCenter.Current).Delivered;
 
+    /// <summary>The action buttons of a notification (those registered for its category).</summary>
+    public static IList<NotificationAction> NotificationActions(NotificationRequest notification) =>
+        ((NotificationServiceImplementation)LocalNotificationCenter.Current).Actions(notification);
+
     /// <summary>A shown notification is tapped (actionId: the tapped action; default the notification's own id).</summary>
     public static bool TapNotification(int notificationId, int? actionId = null) =>
         ((NotificationServiceImplementation)LocalNotificationCenter.Current).Tap(notificationId, actionId ?? notificationId);

@@ -282,7 +282,8 @@ public static class MobileApi
 
     public static StoredUpload Issue(ServerState state, string bucket, string key)
     {
-        var upload = new StoredUpload { Bucket = bucket, Key = key, ExpiresAtUtc = DateTime.UtcNow.AddMinutes(15) };
+        // a new slot for a key already uploaded keeps the object, as S3 does
+        var upload = new StoredUpload { Bucket = bucket, Key = key, ExpiresAtUtc = DateTime.UtcNow.AddMinutes(15), Content = state.Uploads.GetValueOrDefault($"{bucket}/{key}")?.Content };
         state.Uploads[$"{bucket}/{key}"] = upload;
         return upload;
     }

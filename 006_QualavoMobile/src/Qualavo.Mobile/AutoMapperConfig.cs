@@ -35,6 +35,8 @@ public class AutoMapperConfig
             cfg.CreateMap<CachedTourRoute, TourRoute>()
                 .ReverseMap();
 
+            cfg.CreateMap<Tag, Tag>();
+
             cfg.CreateMap<IncidentDraft, IncidentReport>()
                 .ReverseMap();
             

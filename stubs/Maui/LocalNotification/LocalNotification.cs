@@ -1,6 +1,7 @@
 // Stand-in for Plugin.LocalNotification: keeps the app's scheduled notifications, shows each when its time comes
-// (until its auto-cancel time), lists them to whoever runs the app through Qualavo.Stubs.Maui.DeviceState,
-// and raises NotificationActionTapped when one is tapped there. Notifications are allowed (permission granted).
+// (until its auto-cancel time), lists them to whoever runs the app through Qualavo.Stubs.Maui.DeviceState with the
+// actions registered for their category, and raises NotificationActionTapped when one (or one of its actions) is
+// tapped there. Notifications are allowed (permission granted).
 using Plugin.LocalNotification.EventArgs;
 
 namespace Plugin.LocalNotification
@@ -15,6 +16,18 @@ namespace Plugin.LocalNotification
     {
         public DateTime? NotifyTime { get; set; }
         public DateTime? NotifyAutoCancelTime { get; set; }
+    }
+
+    public class NotificationAction(int actionId)
+    {
+        public int ActionId { get; } = actionId;
+        public string Title { get; set; } = string.Empty;
+    }
+
+    public class NotificationCategory(NotificationCategoryType categoryType)
+    {
+        public NotificationCategoryType CategoryType { get; } = categoryType;
+        public HashSet<NotificationAction> ActionList { get; set; } = [];
     }
 
     public class NotificationRequest
@@ -41,6 +54,7 @@ namespace Plugin.LocalNotification
         bool ClearAll();
         bool Cancel(params int[] notificationIdList);
         bool CancelAll();
+        void RegisterCategoryList(HashSet<NotificationCategory> categoryList);
     }
 
     public static class LocalNotificationCenter
@@ -53,6 +67,7 @@ namespace Plugin.LocalNotification
         readonly object _lock = new();
         readonly List<NotificationRequest> _pending = [];
         readonly List<NotificationRequest> _delivered = [];
+        readonly List<NotificationCategory> _categories = [];
         readonly Timer _timer;
 
         public NotificationServiceImplementation() => _timer = new Timer(_ => Refresh(), null, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
@@ -87,6 +102,21 @@ namespace Plugin.LocalNotification
         public bool Cancel(params int[] notificationIdList) => Change(() => Remove(_pending, notificationIdList) | Remove(_delivered, notificationIdList));
 
         public bool CancelAll() => Change(() => Remove(_pending, _pending.Select(n => n.NotificationId).ToArray()) | Remove(_delivered, _delivered.Select(n => n.NotificationId).ToArray()));
+
+        public void RegisterCategoryList(HashSet<NotificationCategory> categoryList)
+        {
+            lock (_lock)
+            {
+                _categories.RemoveAll(c => categoryList.Any(n => n.CategoryType == c.CategoryType));
+                _categories.AddRange(categoryList);
+            }
+        }
+
+        /// <summary>The action buttons a notification shows: those of its category.</summary>
+        internal IList<NotificationAction> Actions(NotificationRequest request)
+        {
+            lock (_lock) return _categories.Where(c => c.CategoryType == request.CategoryType).SelectMany(c => c.ActionList).ToList();
+        }
 
         internal IList<NotificationRequest> Pending
         {

@@ -270,7 +270,7 @@ public class ExecuteTourPage : BaseVMComponent<ExecuteTourPageViewModel>
             builder.AddMarkupContent(36, "\r\n            ");
 
             // tour progress
-            var tags = ViewModel.TourRoute.Tags;
+            var tags = ViewModel.TourRoute?.Tags ?? new List<Tag>();
             var completedCount = tags.Count(t => t.IsCompleted);
 
             builder.OpenElement(37, "div");

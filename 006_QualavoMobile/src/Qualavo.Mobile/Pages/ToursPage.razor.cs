@@ -312,7 +312,7 @@ namespace Qualavo.Mobile.Pages
                     ? GeolocationService.CalculateDistance(currentLocation, tour.TourRoute.Latitude!.Value, tour.TourRoute.Longitude!.Value)
                     : 0;
 
-                if (distance <= (tour.TourRoute.Radius ?? null))
+                if (distance * 1000 <= (tour.TourRoute.Radius ?? null))
                 {
                     ExecuteTour(tour);
                 }
@@ -358,7 +358,7 @@ namespace Qualavo.Mobile.Pages
                 builder.AddMarkupContent(4, "<img class=\"mx-auto my-4 d-block\" style=\"width: 140px\" src=\"/images/phoneError.svg\" b-gyeommwatq>\r\n        ");
                 builder.AddMarkupContent(5, "<span class=\"mx-auto text-center d-flex fs-14 connectionError\" b-gyeommwatq>Please reconnect to the internet before loading Tours.</span>");
             }
-            else if (ViewModel.ShouldClockIn)
+            else if (!IsClockedIn)
             {
                 builder.AddMarkupContent(6, "<div class=\"row\" b-gyeommwatq><div class=\"completion-header\" b-gyeommwatq><img class=\"status-icon pb-3\" src=\"/images/phoneError.svg\" b-gyeommwatq>\r\n" +
                                             "                <label class=\"text-danger-darker fw-600\" b-gyeommwatq>Clock-in Required</label></div></div>\r\n        ");

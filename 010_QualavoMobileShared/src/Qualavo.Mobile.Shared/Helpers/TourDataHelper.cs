@@ -60,6 +60,7 @@ public class TourDataHelper : ITourDataHelper
         if (cachedUnsyncedTourRouteExecution != null && appTour != null)
         {
             appTour.TourRoute = CreateTourRouteFromServerTour(cachedUnsyncedTourRouteExecution);
+            PopulateTagsFromServerTour(appTour, cachedUnsyncedTourRouteExecution, tourRoute);
         }
         
         // Process server tour data if available

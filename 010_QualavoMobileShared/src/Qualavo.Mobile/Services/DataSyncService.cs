@@ -83,7 +83,9 @@ namespace Qualavo.Mobile.Services
         {
             if (_tourCacheService.GetUnsyncedTourRouteExecutions().Count() > 0)
             {
+                _connectivityService.TourUpdating?.Invoke(true);
                 await SyncCachedTours();
+                _connectivityService.TourUpdating?.Invoke(false);
             }
             else if (!_refreshToursInProgress && _connectivityService.IsConnected)
             {
@@ -309,7 +311,9 @@ namespace Qualavo.Mobile.Services
 
             if (_tourCacheService.ActiveTour != null && _tourCacheService.ActiveTour.TourId == tour.TourId)
             {
+                var tags = _tourCacheService.ActiveTour.TourRoute.Tags;
                 _tourCacheService.ActiveTour.TourRoute = _tourDataHelper.CreateTourRouteFromServerTour(tour);
+                _tourCacheService.ActiveTour.TourRoute.Tags = tags;
             }
         }
 

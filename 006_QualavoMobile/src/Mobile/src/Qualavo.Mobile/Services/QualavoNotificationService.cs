@@ -131,7 +131,7 @@ namespace Qualavo.Mobile.Services
         {
 
             // remove notification
-            LocalNotificationCenter.Current.Clear(e.ActionId);
+            LocalNotificationCenter.Current.Clear(e.Request.NotificationId);
 
             // change actions, depending on the selected action
             switch (e.ActionId)
