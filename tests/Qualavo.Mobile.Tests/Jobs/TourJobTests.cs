@@ -1,0 +1,151 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Networking;
+using Qualavo.Mobile.Shared.Helpers.Interfaces;
+using Qualavo.Mobile.Shared.Models.Enums;
+using Qualavo.Mobile.Shared.Models.Tours;
+using Qualavo.Mobile.Shared.Services;
+using Qualavo.Mobile.Shared.Services.Interfaces;
+using Qualavo.Mobile.Shared.ViewModels;
+using Qualavo.Mobile.Tests.Helpers;
+using Qualavo.Stubs.Maui;
+
+namespace Qualavo.Mobile.Tests.Jobs;
+
+/// <summary>
+/// Executing a guard tour (J9), its offline sync (J13) and the background photo uploads (J14) through the tour page's view
+/// model as the app joins it, against the server stand-in: Maria's Lobby Perimeter tour (sequential: Main Entrance QR with
+/// two tasks, Mail Room NFC with one, Stairwell B QR).
+/// </summary>
+public class TourJobTests : AppHarness
+{
+    private const string Entrance = "c0000000-0000-4000-8000-000000000001", MailRoom = "c0000000-0000-4000-8000-000000000002", Stairwell = "c0000000-0000-4000-8000-000000000003";
+
+    /// <summary>Maria lists her tours and starts the Lobby Perimeter tour due now, as ToursPage and ExecuteTourPage do.</summary>
+    private async Task<ExecuteTourPageViewModel> StartTour()
+    {
+        await LogIn();
+        await Get<ToursPageViewModel>().InitializeAsync();
+        var available = (await Get<IToursService>().GetAvailableToursAsync(true)).First(t => t.TourRouteName == "Lobby Perimeter" && t.StartTimeLocal <= DateTime.Now);
+        var tour = Get<ITourDataHelper>().GetTourForAvailableTour(available);
+        Get<ITourCacheService>().ActiveTour = tour;
+        var page = ActivatorUtilities.CreateInstance<ExecuteTourPageViewModel>(App, new Navigation());
+        await page.Initialize(tour.Name, tour.TourRouteId.ToString(), tour.TourId.ToString(), tour.TourStartDate!.Value.ToString("yyyyMMddHHmmss"), false);
+        return page;
+    }
+
+    private Qualavo.GuardTours.Contract.Common.Tour Saved(ExecuteTourPageViewModel page) => Server.State.Tours[page.TourRoute.TourId];
+
+    private static async Task Until(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++)
+            await Task.Delay(100);
+        Assert.True(condition());
+    }
+
+    [Fact]
+    public async Task ScannedCheckpointIsSavedWithItsTimeStatusAndPlaceAndOpensItsTasks()
+    {
+        var page = await StartTour();
+        DeviceState.SetPosition(40.7131, -74.0059);
+
+        await page.ProcessTagContent(Entrance);
+
+        var entrance = page.TourRoute.Tags[0];
+        Assert.Equal((TagStatus.Scanned, "40.7131,-74.0059"), (entrance.Status, entrance.Location));
+        Assert.Equal(["Check that the side doors are locked", "Take a photo of the entrance"], page.QuestionModalVM.Questions!.Select(q => q.QuestionText));
+        var result = Saved(page).CheckpointResults.Single();
+        Assert.Equal((entrance.Id, entrance.ScannedTimeLocal!.Value, 40.7131, -74.0059, false), (result.Id, result.CheckTimeLocal, result.Location.Latitude, result.Location.Longitude, result.IsSkipped));
+        Assert.InRange(result.CheckTimeLocal, DateTime.Now.AddMinutes(-1), DateTime.Now);
+        Assert.Equal(GuardTours.Contract.Common.Enums.TourStatus.InProgress, Saved(page).Status);
+    }
+
+    [Fact]
+    public async Task SkippedCheckpointIsSavedAsSkippedAndCheckpointsOutOfOrderAreRefused()
+    {
+        var page = await StartTour();
+
+        await page.ProcessTagContent(Stairwell);
+        Assert.Null(page.TourRoute.Tags[2].ScannedTimeLocal);
+        Assert.False(Server.State.Tours.ContainsKey(page.TourRoute.TourId));
+
+        await page.HandleScannedTag(page.TourRoute.Tags[1], skipped: true);
+
+        var mailRoom = page.TourRoute.Tags[1];
+        Assert.Equal(TagStatus.Skipped, mailRoom.Status);
+        Assert.True(mailRoom.IsCompleted);
+        var result = Saved(page).CheckpointResults.Single();
+        Assert.Equal((mailRoom.Id, true, mailRoom.SkipReason), (result.Id, result.IsSkipped, result.SkipReason));
+        Assert.Equal(GuardTours.Contract.Common.Enums.CheckpointTaskStatus.Skipped, result.TaskResults.Single().Status);
+    }
+
+    [Fact]
+    public async Task ProgressMadeOfflineIsSyncedOnceTheConnectionIsBack()
+    {
+        var page = await StartTour();
+        var updating = new List<bool>();
+        Get<IConnectivityService>().TourUpdating += updating.Add;
+        await page.ProcessTagContent(Entrance);
+        await Get<IDataSyncService>().RefreshTours();
+        var available = (await Get<IToursService>().GetAvailableToursAsync()).Single(t => t.TourId == page.TourRoute.TourId);
+        try
+        {
+            DeviceState.NetworkAccess = NetworkAccess.None;
+            await page.ProcessTagContent(MailRoom);
+
+            Assert.Single(Saved(page).CheckpointResults);
+            Assert.Equal(3, page.TourRoute.Tags.Count);
+            Assert.False(page.Completing);
+            var reopened = Get<ITourDataHelper>().GetTourForAvailableTour(available).TourRoute.Tags;
+            Assert.Equal([true, true, false], reopened.Select(t => t.ScannedTimeLocal.HasValue));
+
+            DeviceState.NetworkAccess = NetworkAccess.Internet;
+            await Until(() => DeviceState.Alerts.Any(a => a.Title == "Offline Progress Synced"));
+            DeviceState.AnswerAlert(true);
+            await Until(() => updating.Count == 2);
+        }
+        finally
+        {
+            DeviceState.NetworkAccess = NetworkAccess.Internet;
+        }
+
+        Assert.Equal([Guid.Parse(Entrance), Guid.Parse(MailRoom)], Saved(page).CheckpointResults.Select(c => c.Id));
+        Assert.Empty(Get<ITourCacheService>().GetUnsyncedTourRouteExecutions());
+        Assert.Equal([true, false], updating);
+    }
+
+    [Fact]
+    public async Task TaskPhotoIsUploadedInTheBackgroundAndItsProgressReachesComplete()
+    {
+        var page = await StartTour();
+        var tasks = Get<IBackgroundTaskService>();
+        var completed = new TaskCompletionSource<(BackgroundTaskStatus, int, int)>();
+        tasks.TaskCompleted += (_, progress) => completed.TrySetResult((progress.Status, progress.CompletedSteps, progress.TotalSteps));
+        await page.ProcessTagContent(Entrance);
+        var photoTask = page.QuestionModalVM.Questions![1];
+        page.QuestionModalVM.TaskSelected((ITagQuestion<bool?>)photoTask);
+
+        var photo = page.QuestionModalVM.TakePhoto();
+        await Until(() => DeviceState.PhotoRequested != null);
+        DeviceState.TakePhoto();
+        await photo;
+        page.QuestionModalVM.HandleAnswerTaskClicked();
+
+        Assert.Equal((BackgroundTaskStatus.Completed, 1, 1), await completed.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+        Assert.False(tasks.IsProcessingTasks);
+        var filename = photoTask.TaskFiles.Single().Item1;
+        var upload = Server.State.Uploads.Values.Single(u => u.Filename == filename);
+        Assert.Equal(File.ReadAllBytes(Path.Combine(Environment.GetEnvironmentVariable("QUALAVO_APP_DATA")!, "cache", filename)), upload.Content);
+
+        await page.SaveQuestions(true);
+        var savedFile = Saved(page).CheckpointResults.Single().TaskResults[1].CheckpointTaskResultFiles.Single();
+        Assert.Equal((filename, upload.Key), (savedFile.Filename, savedFile.S3Key));
+    }
+
+    private class Navigation : NavigationManager
+    {
+        public Navigation() => Initialize("http://app/", "http://app/tours");
+
+        protected override void NavigateToCore(string uri, bool forceLoad) => Uri = ToAbsoluteUri(uri).ToString();
+    }
+}
