@@ -134,7 +134,7 @@ public class MainLayout : LayoutComponentBase, IDisposable
             ConnectivityService.TourUpdating += (bool updating) =>
             {
                 IsUpdatingTour = updating;
-                this.StateHasChanged();
+                InvokeAsync(StateHasChanged);
             };
 
             StorageService.DraftIncidentsCountUpdated += (int count) =>
