@@ -63,17 +63,14 @@ namespace Android.Provider
 
             // As ANDROID_ID, 16 hex digits that stay the same for this app on this machine: the machine's own id
             // (systemd/D-Bus), hashed with the package name as machine-id(5) asks of app ids; where the machine has
-            // none, an id made once and kept in the app's folder (QUALAVO_APP_DATA, default ~/.qualavo-mobile).
+            // none, an id made once and kept in the app's data folder.
             static string ReadDeviceId()
             {
                 var machineId = new[] { "/etc/machine-id", "/var/lib/dbus/machine-id" }
                     .Where(File.Exists).Select(path => File.ReadAllText(path).Trim()).FirstOrDefault(id => id.Length > 0);
                 if (machineId == null)
                 {
-                    var folder = Environment.GetEnvironmentVariable("QUALAVO_APP_DATA") is { Length: > 0 } root
-                        ? root
-                        : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".qualavo-mobile");
-                    var file = Path.Combine(Directory.CreateDirectory(folder).FullName, AndroidId);
+                    var file = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, AndroidId);
                     if (!File.Exists(file))
                         File.WriteAllText(file, Guid.NewGuid().ToString("N"));
                     machineId = File.ReadAllText(file).Trim();
