@@ -79,7 +79,7 @@ public static class GuardToursApi
                         Status = saved?.Status ?? TourStatus.Created,
                         StartTimeLocal = start,
                         ActualStartTimeLocal = saved?.StartTimeLocal,
-                        EndTimeLocal = end,
+                        EndTimeLocal = saved?.EndTimeLocal ?? end,
                         StartingPoint = startingPoint,
                     });
                 }
@@ -101,17 +101,8 @@ public static class GuardToursApi
             var today = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
             save.Tour.MatchedExpectedTour ??= state.Route(seed.TourRoutes.Single(r => r.Id == save.Tour.Route.Id)).ExpectedTours
                 .FirstOrDefault(e => Window(e, today).Start <= save.Tour.StartTimeLocal && save.Tour.StartTimeLocal <= Window(e, today).End);
-            foreach (var file in save.Tour.CheckpointResults.SelectMany(c => c.TaskResults ?? []).SelectMany(t => t.CheckpointTaskResultFiles ?? []))
-            {
-                var upload = state.Uploads.Values.FirstOrDefault(u => u.TourId == save.Tour.TourId && u.Filename == file.Filename && u.Content != null);
-                if (upload != null)
-                {
-                    file.S3Bucket = upload.Bucket;
-                    file.S3Key = upload.Key;
-                }
-            }
-
             state.Tours[save.Tour.TourId] = save.Tour;
+            JoinUploads(state, save.Tour);
             return Results.Ok();
         });
 
@@ -131,6 +122,20 @@ public static class GuardToursApi
 
             return Json.Result(response, Json.Pascal);
         });
+    }
+
+    /// <summary>Joins the tour's task files to their uploaded objects, whichever of the two arrives first.</summary>
+    public static void JoinUploads(ServerState state, Tour tour)
+    {
+        foreach (var file in tour.CheckpointResults.SelectMany(c => c.TaskResults ?? []).SelectMany(t => t.CheckpointTaskResultFiles ?? []))
+        {
+            var upload = state.Uploads.Values.FirstOrDefault(u => u.TourId == tour.TourId && u.Filename == file.Filename && u.Content != null);
+            if (upload != null)
+            {
+                file.S3Bucket = upload.Bucket;
+                file.S3Key = upload.Key;
+            }
+        }
     }
 
     private static (DateTime Start, DateTime End) Window(ExpectedTours expected, DateTime today) =>

@@ -106,6 +106,11 @@ public static class MobileApi
             using var content = new MemoryStream();
             await request.Body.CopyToAsync(content);
             upload.Content = content.ToArray();
+            if (upload.TourId is Guid tourId && state.Tours.TryGetValue(tourId, out var tour))
+            {
+                GuardToursApi.JoinUploads(state, tour);
+            }
+
             return Results.Ok();
         });
 
