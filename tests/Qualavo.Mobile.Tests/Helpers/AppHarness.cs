@@ -1,4 +1,8 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Qualavo.Events.Punch;
 using Qualavo.Mobile.Api.Client.Models;
 using Qualavo.Mobile.Shared;
 using Qualavo.Mobile.Shared.Models;
@@ -47,5 +51,27 @@ public abstract class AppHarness : IAsyncLifetime
     {
         var provisioning = await Provision(code);
         return await Get<IAuthenticationService>().Login(provisioning.CustomerKey, pin, longitude, latitude, code, employeeScheduleId, null, "");
+    }
+
+    /// <summary>A renderer of the app's components with MauiProgram's registrations, as the host gives them.</summary>
+    protected static BunitContext Ui()
+    {
+        var ui = new BunitContext();
+        ui.JSInterop.Mode = JSRuntimeMode.Loose;
+        ui.Services.RemoveAll<HttpClient>(); // the host has none, so the guard tours client makes its own (bUnit's refuses every call)
+        ui.Services.RegisterServices();
+        return ui;
+    }
+
+    protected static Task Press<T>(IRenderedComponent<T> page, string button) where T : IComponent =>
+        page.FindAll("button").Single(b => b.TextContent.Trim() == button).ClickAsync(new());
+
+    /// <summary>Signs out, which closes the status monitors' websockets, and waits until the session's is closed.</summary>
+    protected async Task SignOut(IAuthenticationService auth, Guid? sessionUuid)
+    {
+        auth.LogOut();
+        for (var i = 0; i < 100 && sessionUuid != null && await Server.Events.PublishEventAsync("test", new MobileSessionPunchEvent { SessionUuid = sessionUuid.Value }); i++)
+            await Task.Delay(100);
+        await Task.Delay(200);
     }
 }

@@ -22,9 +22,7 @@ public class IncidentJobTests : AppHarness
     private async Task<BunitContext> LoggedInUi()
     {
         await LogIn();
-        var ui = new BunitContext();
-        ui.JSInterop.Mode = JSRuntimeMode.Loose;
-        ui.Services.RegisterServices();
+        var ui = Ui();
         // as the dashboard does after the login: the PIN info (the post's work order token) is stored
         ui.Services.GetRequiredService<IStorageService>().StorePinInfo(await ui.Services.GetRequiredService<IGuardInfoService>().GetPinInfoAsync());
         return ui;
@@ -36,9 +34,6 @@ public class IncidentJobTests : AppHarness
         report.WaitForState(() => report.FindAll(".question").Count > 0);
         return report;
     }
-
-    private static Task Press<T>(IRenderedComponent<T> page, string button) where T : IComponent =>
-        page.FindAll("button").Single(b => b.TextContent == button).ClickAsync(new());
 
     private static T Question<T>(IRenderedComponent<IncidentReport> report, string key) =>
         report.Instance.Questions.OfType<T>().Single(q => ((ITagQuestion)q!).Key == key);
@@ -60,7 +55,7 @@ public class IncidentJobTests : AppHarness
 
         Assert.Equal(
             [("reportTitle", typeof(TextTagQuestion), true), ("callbackPhone", typeof(PhoneNumberTagQuestion), false),
-             ("incidentType", typeof(IncidentTypeTagQuestion), true), ("description", typeof(TextBlockTagQuestion), true),
+             ("incidentType", typeof(IncidentTypeTagQuestion), false), ("description", typeof(TextBlockTagQuestion), true),
              ("actionsTaken", typeof(TextBlockTagQuestion), false), ("occurredAt", typeof(DateTimeTagQuestion), true),
              ("estimatedLoss", typeof(NumericTagQuestion), false), ("policeCalled", typeof(BooleanTagQuestion), false),
              ("supervisorNotified", typeof(BooleanTagQuestion), false), ("associatedTour", typeof(AssociatedTourTagQuestion), true)],
@@ -115,8 +110,10 @@ public class IncidentJobTests : AppHarness
         Assert.Equal(2, report.FindAll("label.error").Count(l => l.TextContent.Contains("Please answer the question")));
         Assert.Empty(Server.State.Incidents);
 
-        // the app passes an answered report without an incident type; the server refuses it and its message shows on that question
+        // the app passes an answered report without an incident type (optional in its template); a server that requires it
+        // refuses the report, and its message shows on that question
         Answer(report);
+        Server.State.Seed.IncidentTemplate.Single(i => i.Key == "incidentType").IsRequired = true;
         Question<IncidentTypeTagQuestion>(report, "incidentType").Answer.Value = new IncidentTypeSelection { IncidentCategoryId = 2 };
         await submit();
         report.WaitForAssertion(() => Assert.Contains("Incident type is required.", report.Markup), TimeSpan.FromSeconds(10));

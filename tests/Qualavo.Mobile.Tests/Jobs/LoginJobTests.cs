@@ -1,16 +1,19 @@
+using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using Qualavo.Mobile.Api.Client.Models;
+using Qualavo.Mobile.Authentication;
 using Qualavo.Mobile.Shared;
 using Qualavo.Mobile.Shared.Models;
 using Qualavo.Mobile.Shared.Services;
 using Qualavo.Mobile.Shared.Services.Interfaces;
 using Qualavo.Mobile.Tests.Helpers;
+using Qualavo.Stubs.Maui;
 
 namespace Qualavo.Mobile.Tests.Jobs;
 
 /// <summary>
-/// Provisioning, PIN login, sign out and the version expiration date (J1, J2, J19, J21) through the services as
-/// MauiProgram joins them, against the server stand-in started in-process.
+/// Provisioning, PIN login, taking over a shift, sign out and the version expiration date (J1, J2, J3, J19, J21) through
+/// the services and the login screen as MauiProgram joins them, against the server stand-in started in-process.
 /// </summary>
 public class LoginJobTests : AppHarness
 {
@@ -78,6 +81,38 @@ public class LoginJobTests : AppHarness
 
         Assert.Equal(LoginResultEnum.Success, onSite.Status);
         Assert.Equal(midtown, Get<IStorageService>().GetEmployeeScheduleId());
+    }
+
+    [Fact]
+    public async Task UnscheduledGuardTakesOverTheOpenShiftWithThePositionsTakeoverPin()
+    {
+        await using var ui = Ui();
+        DeviceState.SetPosition(Latitude, Longitude);
+        var loggedIn = false;
+        var login = ui.Render<Login>(p => p.Add(l => l.LoggedIn, () => loggedIn = true));
+        foreach (var (input, character) in login.FindAll("input").Zip("ABCD3456"))
+            input.Input(character.ToString());
+
+        await Press(login, "Continue");
+        login.WaitForAssertion(() => Assert.Contains("You are not scheduled at this time. Would you like to takeover a shift?", login.Markup), TimeSpan.FromSeconds(10));
+        await Press(login, "Continue");
+        foreach (var (input, character) in login.FindAll("input:not([disabled])").Zip("5004"))
+            input.Input(character.ToString());
+        await Press(login, "Continue");
+        login.WaitForState(() => login.FindAll("optgroup").Count > 0, TimeSpan.FromSeconds(10));
+
+        // Loading Dock's shifts of the next day: Tom Becker's now, and an open one
+        Assert.Equal(["Filled", "Unfilled"], login.FindAll("optgroup").Select(g => g.GetAttribute("label")));
+        var open = login.Find("optgroup[label=Unfilled] option");
+        Assert.EndsWith(" (Unfilled)", open.TextContent);
+        login.Find("select").Change(open.GetAttribute("value"));
+        await Press(login, "Continue");
+        login.WaitForAssertion(() => Assert.True(loggedIn), TimeSpan.FromSeconds(10));
+
+        var pinInfo = await ui.Services.GetRequiredService<IGuardInfoService>().GetPinInfoAsync(true);
+        Assert.Equal(("Aisha Khan", "Loading Dock"), (pinInfo.EmployeeName, pinInfo.LocationName));
+        Assert.Equal(9006, ui.Services.GetRequiredService<IStorageService>().GetTakeoverId());
+        Assert.Equal(13, Server.State.Schedule(9006)!.EmployeeId);
     }
 
     [Fact]

@@ -26,10 +26,7 @@ public class ShiftJobTests : AppHarness, IAsyncLifetime
     /// <summary>Signs out, which closes the monitors' websockets, before the harness removes the app's data.</summary>
     async Task IAsyncLifetime.DisposeAsync()
     {
-        Get<IAuthenticationService>().LogOut();
-        for (var i = 0; i < 100 && _dashboard != null && await Server.Events.PublishEventAsync("test", new MobileSessionPunchEvent { SessionUuid = _dashboard.SessionUuid!.Value }); i++)
-            await Task.Delay(100);
-        await Task.Delay(200);
+        await SignOut(Get<IAuthenticationService>(), _dashboard?.SessionUuid);
         await DisposeAsync();
     }
 

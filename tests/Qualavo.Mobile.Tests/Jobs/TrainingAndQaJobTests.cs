@@ -37,9 +37,7 @@ public class TrainingAndQaJobTests : AppHarness
     public async Task QaEnvironmentSwitchPointsTheSettingsThereAndEndingTheSessionLogsOut()
     {
         // MainLayout with its QA badge and modal, as the app shows them after the triple tap on the logo
-        await using var context = new BunitContext();
-        context.JSInterop.Mode = JSRuntimeMode.Loose;
-        context.Services.RegisterServices();
+        await using var context = Ui();
         var services = (IServiceProvider)context.Services;
         T Service<T>() where T : notnull => services.GetRequiredService<T>();
         Service<IStorageService>().StartQaSession();
