@@ -62,14 +62,13 @@ public static class GuardToursApi
 
             var routes = seed.TourRoutes.Where(r => r.PositionId == schedule.PositionId).Select(state.Route).ToList();
             var existing = state.Tours.Values.Where(t => t.ScheduleId == scheduleId).ToList();
-            var today = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
             var tours = new List<TourAvailableV2>();
             foreach (var route in routes)
             {
                 var startingPoint = seed.TourRoutes.Single(r => r.Id == route.Id).StartingPoint;
-                foreach (var expected in route.ExpectedTours.Where(e => e.Days.HasFlag((TourDayOfWeek)today.DayOfWeek.MapDayOfWeekToTourDayOFWeek())))
+                foreach (var expected in route.ExpectedTours.Where(e => e.Days.HasFlag((TourDayOfWeek)Window(e, schedule).Start.DayOfWeek.MapDayOfWeekToTourDayOFWeek())))
                 {
-                    var (start, end) = Window(expected, today);
+                    var (start, end) = Window(expected, schedule);
                     var saved = existing.FirstOrDefault(t => t.Route.Id == route.Id && t.MatchedExpectedTour?.StartTimeLocal == expected.StartTimeLocal);
                     tours.Add(new TourAvailableV2
                     {
@@ -98,9 +97,9 @@ public static class GuardToursApi
             }
 
             save.Tour.ScheduleId = save.ScheduleId;
-            var today = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
+            var schedule = state.Schedule(save.ScheduleId);
             save.Tour.MatchedExpectedTour ??= state.Route(seed.TourRoutes.Single(r => r.Id == save.Tour.Route.Id)).ExpectedTours
-                .FirstOrDefault(e => Window(e, today).Start <= save.Tour.StartTimeLocal && save.Tour.StartTimeLocal <= Window(e, today).End);
+                .FirstOrDefault(e => Window(e, schedule).Start <= save.Tour.StartTimeLocal && save.Tour.StartTimeLocal <= Window(e, schedule).End);
             state.Tours[save.Tour.TourId] = save.Tour;
             JoinUploads(state, save.Tour);
             return Results.Ok();
@@ -138,6 +137,12 @@ public static class GuardToursApi
         }
     }
 
-    private static (DateTime Start, DateTime End) Window(ExpectedTours expected, DateTime today) =>
-        (today.Add(expected.StartTimeLocal.ToTimeSpan()), today.Add(expected.EndTimeLocal.ToTimeSpan()).AddDays(expected.IsOverNight ? 1 : 0));
+    /// <summary>The expected tour's window in the schedule's shift: on the day the shift starts, or the next day for a time of day before its start.</summary>
+    private static (DateTime Start, DateTime End) Window(ExpectedTours expected, Schedule schedule)
+    {
+        var shiftStart = schedule.StartUtc.ToLocalTime();
+        var start = DateTime.SpecifyKind(shiftStart.Date, DateTimeKind.Unspecified).Add(expected.StartTimeLocal.ToTimeSpan())
+            .AddDays(expected.StartTimeLocal < TimeOnly.FromDateTime(shiftStart) ? 1 : 0);
+        return (start, start.Add(expected.EndTimeLocal - expected.StartTimeLocal));
+    }
 }
