@@ -1,8 +1,10 @@
 using AutoMapper;
+using Bunit;
 using Qualavo.Events;
 using Qualavo.Events.Punch;
 using Qualavo.Events.Schedule;
 using Qualavo.Mobile.Pages;
+using Qualavo.Mobile.Shared;
 using Qualavo.Mobile.Shared.Extensions;
 using Qualavo.Mobile.Shared.Models;
 using Qualavo.Mobile.Shared.Services;
@@ -107,6 +109,33 @@ public class ShiftJobTests : AppHarness, IAsyncLifetime
 
         Assert.Equal(("Your session is no longer valid. Please log in again.", true), (failures[1].FailureReason, failures[1].ForceReauthentication));
         Assert.Null(failures[1].GpsInfo);
+    }
+
+    [Fact]
+    public void DirectionsToAShiftWithoutCoordinatesMarkTheGuardsPosition()
+    {
+        using var ui = Ui();
+        var directions = ui.Render<DirectionsToDestination>(p => p
+            .Add(d => d.CurrentLocation, new LocationInfo { Latitude = Latitude, Longitude = Longitude }).Add(d => d.Destination, new GpsInfo { Tolerance = 150 }));
+
+        directions.WaitForAssertion(() => Assert.Contains("Marker at 40.712800, -74.006000 (images/locationMarker.svg), draggable", directions.FindAll(".google-map-overlays li").Select(li => li.TextContent)));
+    }
+
+    [Fact]
+    public void ShiftDetailsCountTheTimeOnPostOfEachCopyAndOfPunchesThatComeLater()
+    {
+        using var ui = Ui();
+        var now = DateTime.UtcNow;
+        ClockClass Clock(ClockTypeEnum type, int minutesAgo) => new() { Type = type, TimeUtc = now.AddMinutes(-minutesAgo), TimeLocal = now.AddMinutes(-minutesAgo).ToLocalTime() };
+        var shown = new[] { 0, 1 }.Select(_ => ui.Render<ShiftDetails>(p => p.Add(d => d.AllClocks, [Clock(ClockTypeEnum.In, 5)]).Add(d => d.IsEmployee, true))).ToList();
+        static string TimeOnPost(IRenderedComponent<ShiftDetails> details) => details.FindAll(".row").Single(r => r.Children[0].TextContent == "Time on post").Children[1].TextContent;
+
+        foreach (var details in shown) // both count, each with its own timer
+            details.WaitForAssertion(() => Assert.Equal("5 minutes", TimeOnPost(details)), TimeSpan.FromSeconds(5));
+
+        // a clock-out and a new clock-in: the hour before the break counts too
+        shown[0].Render(p => p.Add(d => d.AllClocks, [Clock(ClockTypeEnum.In, 5), Clock(ClockTypeEnum.Out, 10), Clock(ClockTypeEnum.In, 70)]));
+        shown[0].WaitForAssertion(() => Assert.Equal("1h 5m", TimeOnPost(shown[0])), TimeSpan.FromSeconds(5));
     }
 
     [Fact]

@@ -81,7 +81,7 @@ namespace Qualavo.Mobile.Shared
             }
         }
         
-        private static System.Timers.Timer? Timer { get; set; }
+        private System.Timers.Timer? Timer { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -122,6 +122,12 @@ namespace Qualavo.Mobile.Shared
             base.OnInitialized();
         }
 
+        protected override void OnParametersSet()
+        {
+            _pastTimeOnPost = null;
+            base.OnParametersSet();
+        }
+
         private async void StartCounterUpdate()
         {
             Timer = new System.Timers.Timer(1000);
@@ -133,10 +139,13 @@ namespace Qualavo.Mobile.Shared
         private async void UpdateCounters(object? sender, EventArgs e)
         {
             if (NextCheckInTimeUtc == null && AllClocks?.Any() != true) return;
-            if (CurrentTimeOnPost != default) TimeOnPost = CurrentTimeOnPost + PastTimeOnPost;
-            if (NextCheckInTimeUtc != null) CheckInTimeRemaining = NextCheckInTimeUtc.Value.Subtract(DateTime.UtcNow);
+            await InvokeAsync(() =>
+            {
+                if (CurrentTimeOnPost != default) TimeOnPost = CurrentTimeOnPost + PastTimeOnPost;
+                if (NextCheckInTimeUtc != null) CheckInTimeRemaining = NextCheckInTimeUtc.Value.Subtract(DateTime.UtcNow);
 
-            await InvokeAsync(StateHasChanged);
+                StateHasChanged();
+            });
         }
 
         void IDisposable.Dispose()

@@ -769,6 +769,7 @@ namespace Qualavo.Mobile.Authentication
             TakeoverPinCharacterOne = TakeoverPinCharacterTwo = TakeoverPinCharacterThree = TakeoverPinCharacterFour = null;
             PinCharacterOne = PinCharacterTwo = PinCharacterThree = PinCharacterFour = null;
             EmployeeSchedules = null;
+            SelectedScheduleId = null;
             TakeoverSchedules = null;
             TakeoverId = null;
             TakeoverPin.Item1 = ShowTakeoverInfo = ShowTakeoverSelect = false;

@@ -17,7 +17,8 @@ internal class GeolocationService : IGeolocationService, IDisposable
         _mapper = mapper;
         Geolocation.Default.LocationChanged += GeolocationChanged;
         Geolocation.Default.ListeningFailed += GeolocationFailed;
-        _ = Geolocation.Default.StartListeningForegroundAsync(new GeolocationListeningRequest(GeolocationAccuracy.Best, TimeSpan.FromSeconds(5)));
+        _ = Geolocation.Default.StartListeningForegroundAsync(new GeolocationListeningRequest(GeolocationAccuracy.Best, TimeSpan.FromSeconds(5)))
+            .ContinueWith(t => _locationInfoProvider.HandleListingFailed(t.Exception!.InnerException!), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     #region IDisposable

@@ -101,7 +101,7 @@ public class DirectionsToDestination : ComponentBase
                 MapTypeControl = false
             };
             var marker = await Marker.CreateAsync(_map1!.JsRuntime, new MarkerOptions() {
-                Position = await _map1!.InteropObject.GetCenter(),
+                Position = origin,
                 Map = _map1.InteropObject,
                 Draggable = true,
                 Icon = new Icon() {

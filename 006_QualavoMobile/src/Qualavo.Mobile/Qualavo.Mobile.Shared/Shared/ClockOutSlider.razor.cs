@@ -18,7 +18,9 @@ public class ClockOutSlider : ComponentBase, IDisposable
 
     private bool ClockCheckInCalled { get; set; }
 
-    private static System.Timers.Timer? Timer { get; set; }
+    private System.Timers.Timer? Timer { get; set; }
+
+    private DotNetObjectReference<ClockOutSlider>? DotNetObject { get; set; }
 
     [JSInvokable]
     public async Task<bool> ClockInOut()
@@ -48,8 +50,8 @@ public class ClockOutSlider : ComponentBase, IDisposable
     {
         if (firstRender)
         {
-            var dotNetObject = DotNetObjectReference.Create(this);
-            await JsRuntime.InvokeVoidAsync("QualavoSlider.setDotnetObject", dotNetObject);
+            DotNetObject = DotNetObjectReference.Create(this);
+            await JsRuntime.InvokeVoidAsync("QualavoSlider.setDotnetObject", DotNetObject);
             await JsRuntime.InvokeVoidAsync("QualavoSlider.initializeSliders");
             await base.OnAfterRenderAsync(firstRender);
         }
@@ -81,6 +83,7 @@ public class ClockOutSlider : ComponentBase, IDisposable
     void IDisposable.Dispose()
     {
         Timer?.Dispose();
+        DotNetObject?.Dispose();
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
