@@ -48,7 +48,7 @@ public class QualavoMobileClient : IQualavoMobileClient, IDisposable
         object metadata,
         Func<string, HttpClient>? restClientBuilder = null)
     {
-        var httpClient = (restClientBuilder ?? ((s) => new HttpClient() { BaseAddress = new Uri(s) }))(apiBaseUrl);
+        using var httpClient = (restClientBuilder ?? ((s) => new HttpClient() { BaseAddress = new Uri(s) }))(apiBaseUrl);
 
         if (metadata != null)
         {
@@ -149,7 +149,7 @@ public class QualavoMobileClient : IQualavoMobileClient, IDisposable
     {
         AssertInitialized();
 
-        using var request = new HttpRequestMessage(HttpMethod.Put, _settings.S3UploadUrl);
+        using var request = new HttpRequestMessage(HttpMethod.Post, _settings.S3UploadUrl);
         if (_metadata != null)
         {
             request.Headers.Add("device-metadata", JsonConvert.SerializeObject(_metadata));
@@ -158,7 +158,7 @@ public class QualavoMobileClient : IQualavoMobileClient, IDisposable
         request.Headers.Add("Authorization", "Bearer " + authToken.AccessToken);
         request.Content = JsonContent.Create(requestData);
 
-        using var response = await _restClient!.PostAsJsonAsync(_settings.S3UploadUrl, requestData);
+        using var response = await _restClient!.SendAsync(request);
         return await response.Content.ReadFromJsonAsync<S3UploadResponse>();
     }
 
@@ -192,7 +192,7 @@ public class QualavoMobileClient : IQualavoMobileClient, IDisposable
         _restClient.DefaultRequestHeaders.Authorization =
             new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", authToken.AccessToken);
 
-        var response = await _restClient.PostAsJsonAsync(relativeUrl, requestData);
+        using var response = await _restClient.PostAsJsonAsync(relativeUrl, requestData);
         if (!response.IsSuccessStatusCode)
         {
             throw new Exception($"Failed to post data to {relativeUrl} with status code {response.StatusCode}. {response.ReasonPhrase}");
@@ -229,7 +229,7 @@ public class QualavoMobileClient : IQualavoMobileClient, IDisposable
         if (parameters?.Any() == true)
         {
             relativeUrl = string.Join(((relativeUrl?.Contains('?')) ?? false ? '&' : '?'), relativeUrl,
-                string.Join("&", parameters.Select(d => $"{d.Key}={d.Value}")));
+                string.Join("&", parameters.Select(d => $"{d.Key}={Uri.EscapeDataString($"{d.Value}")}")));
         }
 
         if (_restClient.BaseAddress == null)
@@ -249,6 +249,11 @@ public class QualavoMobileClient : IQualavoMobileClient, IDisposable
                 new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", authToken.AccessToken);
 
             using var response = await _restClient.SendAsync(request);
+            if (!response.IsSuccessStatusCode)
+            {
+                throw new Exception($"Failed to request {relativeUrl} with status code {response.StatusCode}. {response.ReasonPhrase}");
+            }
+
             var responseBody = await response.Content.ReadAsStringAsync();
             responseValue = JsonConvert.DeserializeObject<T>(responseBody);
         }
@@ -279,6 +284,11 @@ public class QualavoMobileClient : IQualavoMobileClient, IDisposable
             new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", authToken.AccessToken);
 
         using var response = await _restClient.PostAsJsonAsync(relativeUrl, requestValue);
+        if (!response.IsSuccessStatusCode)
+        {
+            throw new Exception($"Failed to post data to {relativeUrl} with status code {response.StatusCode}. {response.ReasonPhrase}");
+        }
+
         var responseBody = await response.Content.ReadAsStringAsync();
 
         return JsonConvert.DeserializeObject<U>(responseBody);
@@ -287,7 +297,7 @@ public class QualavoMobileClient : IQualavoMobileClient, IDisposable
     private IEnumerable<KeyValuePair<string, object>> GetQueryParameters<T>(T requestData)
     {
         var values = JsonConvert.DeserializeObject<Dictionary<string, object>>(
-            JsonConvert.SerializeObject(requestData));
+            JsonConvert.SerializeObject(requestData), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
 
         var queryParameters = new List<KeyValuePair<string, object>>();
 

@@ -23,7 +23,7 @@ public class QualavoMobileVersionInfoClient : IQualavoMobileVersionInfoClient, I
         using var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{_settings.MobileBaseUrl.TrimEnd('/')}/version-info");
         requestMessage.Headers.Add("api-version", _settings.ApiVersion);
 
-        var versionInfoResponse = await _httpClient.SendAsync(requestMessage);
+        using var versionInfoResponse = await _httpClient.SendAsync(requestMessage);
 
         if (!versionInfoResponse.IsSuccessStatusCode || !versionInfoResponse.Headers.Contains("api-supported-versions"))
         {
@@ -59,7 +59,7 @@ public class QualavoMobileVersionInfoClient : IQualavoMobileVersionInfoClient, I
         using var requestMessage = new HttpRequestMessage(HttpMethod.Get, $"{_settings.MobileBaseUrl.TrimEnd('/')}/version-info/app");
         requestMessage.Headers.Add("api-version", _settings.ApiVersion);
 
-        var response = await _httpClient.SendAsync(requestMessage);
+        using var response = await _httpClient.SendAsync(requestMessage);
 
         if (!response.IsSuccessStatusCode)
         {

@@ -40,7 +40,7 @@ public class AuthenticationService : IAuthenticationService
     {
         var client = _dependencyService.Get<IQualavoMobileClient>() ?? throw new LoginException("Invalid Provisioning Code");
 
-        // The 4th character of the provisioning code: 'S' takes a position (subcontractor) PIN, any other an employee PIN.
+        // The 5th character of the provisioning code (the letter after its dash): 'S' takes a position (subcontractor) PIN, any other an employee PIN.
         var isPositionPin = companyDomain?.Length > 4 && char.ToUpperInvariant(companyDomain[4]) == 'S';
 
         var authToken = await client.AuthorizeAsync(new VerifyPinAuthenticationRequest
