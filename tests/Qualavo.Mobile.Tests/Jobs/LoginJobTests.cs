@@ -43,6 +43,22 @@ public class LoginJobTests : AppHarness
     }
 
     [Fact]
+    public async Task AClearedTokenExpirationIsGoneAtOnceAndOneSetRightAfterStays()
+    {
+        var storage = Get<IStorageService>();
+        var expiration = new DateTime(2030, 1, 2, 3, 4, 5);
+        storage.SetExpirationDate(expiration.AddHours(-1));
+
+        storage.SetExpirationDate(null);
+        var cleared = storage.GetExpirationDate();
+        storage.SetExpirationDate(expiration);
+        await Task.Delay(200);
+
+        Assert.Null(cleared);
+        Assert.Equal(expiration, storage.GetExpirationDate());
+    }
+
+    [Fact]
     public async Task WrongPinIsRefusedAndNothingIsStored()
     {
         var provisioning = await Provision();

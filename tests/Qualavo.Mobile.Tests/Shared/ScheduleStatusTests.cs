@@ -1,9 +1,14 @@
+using AutoMapper;
 using NSubstitute;
+using Qualavo.Mobile.Services;
 using Qualavo.Mobile.Shared.Extensions;
 using Qualavo.Mobile.Shared.Helpers;
 using Qualavo.Mobile.Shared.Models;
 using Qualavo.Mobile.Shared.Services;
 using Qualavo.Mobile.Shared.Services.Interfaces;
+using Serilog;
+using Serilog.Core;
+using Serilog.Events;
 using static Qualavo.Mobile.Api.Contract.IvrWeb.GetPinInfoResponse;
 using ScheduleStatusType = Qualavo.Mobile.Api.Contract.IvrWeb.GetPinInfoResponse.ScheduleClass.ScheduleStatusType;
 
@@ -53,5 +58,22 @@ public class ScheduleStatusTests
 
         guardInfo.GetPinInfoAsync(true).Returns((PinInfo)null!);
         Assert.False(await helper.CheckIfClockedIn());
+    }
+
+    [Fact]
+    public void A_log_event_is_written_when_the_storage_fails_while_the_app_enriches_it()
+    {
+        var storage = Substitute.For<IStorageService>();
+        storage.GetPinInfo().Returns(_ => throw new IOException("Storage unavailable"));
+        var sink = Substitute.For<ILogEventSink>();
+        var logger = new LoggerConfiguration()
+            .Enrich.With(new LogEnricher(storage, Substitute.For<IAppInfoProvider>(), Substitute.For<IMapper>()))
+            .WriteTo.Sink(sink)
+            .CreateLogger();
+
+        // a synchronous test, which xunit also fails with what an async void method throws later
+        logger.Information("Clocked in");
+
+        sink.Received(1).Emit(Arg.Any<LogEvent>());
     }
 }

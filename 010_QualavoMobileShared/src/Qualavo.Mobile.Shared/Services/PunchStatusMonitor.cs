@@ -35,6 +35,7 @@ namespace Qualavo.Mobile.Shared.Services
 
         private Guid? _sessionUuid;
         private IWebsocketClient? _client;
+        private readonly SemaphoreSlim _websocketLock = new(1, 1);
 
 
         public PunchStatusMonitor(IAuthenticationService authenticationService,
@@ -65,8 +66,16 @@ namespace Qualavo.Mobile.Shared.Services
 
             _sessionUuid = sessionUuid;
 
-            await DisposeWebsocket();
-            await Monitor();
+            await _websocketLock.WaitAsync();
+            try
+            {
+                await DisposeWebsocket();
+                await Monitor();
+            }
+            finally
+            {
+                _websocketLock.Release();
+            }
         }
 
         private async Task DisposeWebsocket()
@@ -76,13 +85,13 @@ namespace Qualavo.Mobile.Shared.Services
                 try
                 {
                     await _client.Stop(WebSocketCloseStatus.NormalClosure, string.Empty);
-                    _client.Dispose();
-                    _client = null;
                 }
                 catch (Exception ex)
                 {
                     _logger.LogError(ex, "PunchStatusMonitor: Error stopping WebSocket.");
                 }
+                _client.Dispose();
+                _client = null;
             }
         }
 
@@ -132,7 +141,7 @@ namespace Qualavo.Mobile.Shared.Services
             // New Websocket implementation may send binary data so if binary is available
             if (msg.Binary is { Length: > 0 })
             {
-                message = System.Text.Encoding.ASCII.GetString(msg.Binary, 0, msg.Binary.Length);
+                message = System.Text.Encoding.UTF8.GetString(msg.Binary, 0, msg.Binary.Length);
             }
             else
             {

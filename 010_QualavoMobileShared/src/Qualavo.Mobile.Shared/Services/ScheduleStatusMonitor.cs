@@ -113,6 +113,7 @@ namespace Qualavo.Mobile.Shared.Services
         private Guid? _scheduleUuid;
 
         private IWebsocketClient? _client;
+        private readonly SemaphoreSlim _websocketLock = new(1, 1);
 
         public ScheduleStatusMonitor(IAuthenticationService authenticationService, 
             ILogger<ScheduleStatusMonitor> logger,
@@ -144,8 +145,16 @@ namespace Qualavo.Mobile.Shared.Services
 
             _scheduleUuid = scheduleUuid;
 
-            await DisposeWebSocket();
-            await Monitor();
+            await _websocketLock.WaitAsync();
+            try
+            {
+                await DisposeWebSocket();
+                await Monitor();
+            }
+            finally
+            {
+                _websocketLock.Release();
+            }
         }
 
         /// <summary>
@@ -159,13 +168,13 @@ namespace Qualavo.Mobile.Shared.Services
                 try
                 {
                     await _client.Stop(WebSocketCloseStatus.NormalClosure, string.Empty);
-                    _client.Dispose();
-                    _client = null;
                 }
                 catch (Exception ex)
                 {
                     _logger.LogAdaptive(ex, "PunchStatusMonitor: Error stopping WebSocket.");
                 }
+                _client.Dispose();
+                _client = null;
             }
         }
 
@@ -215,7 +224,7 @@ namespace Qualavo.Mobile.Shared.Services
             // New Websocket implementation may send binary data so if binary is available
             if (msg.Binary is { Length: > 0 })
             {
-                message = System.Text.Encoding.ASCII.GetString(msg.Binary, 0, msg.Binary.Length);
+                message = System.Text.Encoding.UTF8.GetString(msg.Binary, 0, msg.Binary.Length);
             }
             else
             {

@@ -5,7 +5,7 @@ using Qualavo.Mobile.Shared.Services.Interfaces;
 
 namespace Qualavo.Mobile.Shared.ViewModels;
 
-public partial class BackgroundTasksModalViewModel : BaseConnectivityViewModel
+public partial class BackgroundTasksModalViewModel : BaseConnectivityViewModel, IDisposable
 {
 	private readonly IBackgroundTaskService _backgroundTaskService;
 	[ObservableProperty] private List<BackgroundTaskProgress> _backgroundTasks = new();
@@ -42,6 +42,8 @@ public partial class BackgroundTasksModalViewModel : BaseConnectivityViewModel
 	}
 
 
+	// Reached through IDisposable when the scope ends; a modal disposes through BaseViewModel and keeps the task
+	// subscriptions, as the Header's and the tour page's modals share this scoped view model.
 	public new void Dispose()
 	{
 		base.Dispose();

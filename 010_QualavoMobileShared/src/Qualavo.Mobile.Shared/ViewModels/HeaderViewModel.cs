@@ -8,7 +8,7 @@ using Microsoft.Extensions.Logging;
 using Qualavo.Mobile.Shared.Services;
 using Microsoft.AspNetCore.Components;
 
-public partial class HeaderViewModel : BaseConnectivityViewModel
+public partial class HeaderViewModel : BaseConnectivityViewModel, IDisposable
 {
     private readonly ILogger<HeaderViewModel> _logger;
     private readonly IStorageService _storageService;
@@ -148,6 +148,8 @@ public partial class HeaderViewModel : BaseConnectivityViewModel
         BackgroundTasksModalVisible = false;
     }
 
+    // Reached through IDisposable when the scope ends; the Header disposes through BaseViewModel and keeps the
+    // task subscriptions, as the next Header reuses this scoped view model.
     public new void Dispose()
     {
         base.Dispose();

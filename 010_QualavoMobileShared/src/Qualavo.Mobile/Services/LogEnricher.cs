@@ -23,7 +23,7 @@ public class LogEnricher : ILogEventEnricher
         _mapper = mapper;
     }
 
-    public async void Enrich(LogEvent logEvent, ILogEventPropertyFactory propertyFactory)
+    public void Enrich(LogEvent logEvent, ILogEventPropertyFactory propertyFactory)
     {
         var logProperties = _appInfoProvider.GetLogProperties();
 

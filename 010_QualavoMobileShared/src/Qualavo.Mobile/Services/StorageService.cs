@@ -311,10 +311,7 @@ namespace Qualavo.Mobile.Services
         {
             if (expirationDate == null)
             {
-                System.Threading.Tasks.Task.Run(() =>
-                {
-                    Preferences.Remove(ExpirationDateKey);
-                });
+                Preferences.Remove(ExpirationDateKey);
             }
             else
             {
@@ -426,10 +423,10 @@ namespace Qualavo.Mobile.Services
 
         public void StorePinInfo(PinInfo pinInfo)
         {
-            Guid.TryParse(pinInfo.WorkOrderToken, out Guid workOrderToken);
+            var hasWorkOrderToken = Guid.TryParse(pinInfo.WorkOrderToken, out Guid workOrderToken);
             SetEmployeeName(pinInfo.EmployeeName);
             SetClientId(pinInfo.ClientId);
-            SetWorkOrderToken(workOrderToken);
+            SetWorkOrderToken(hasWorkOrderToken ? workOrderToken : null);
             SetWorkOrderId(pinInfo.WorkOrderId);
             SetCustomerId(pinInfo.CustomerId);
             SetClientLocationId(pinInfo.LocationId);
@@ -454,8 +451,14 @@ namespace Qualavo.Mobile.Services
             SetWorkOrderToken(null);
             SetClientLocationId(0);
             SetScheduleId(0);
+            SetStartDateLocal(null);
             SetEndDateLocal(null);
+            SetLocationName(null);
+            SetStreetAdderss(null);
+            SetAddressLine2(null);
             SetScheduleUuid(null);
+            SetGuardPin(null);
+            SetLocationAddress(null);
             SetSessionUuid(null);
         }
 

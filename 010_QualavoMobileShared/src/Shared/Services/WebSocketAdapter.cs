@@ -19,6 +19,10 @@ namespace Qualavo.Mobile.Shared.Services
 
         public void Reset()
         {
+            if (_webSocket.IsValueCreated)
+            {
+                _webSocket.Value.Dispose();
+            }
             _webSocket = new(() => new ClientWebSocket());
         }
 
