@@ -175,7 +175,7 @@ public static class MobileApi
         api.MapGet("/Templates/Incidents/{clientId:int}", (int clientId) =>
             Json.Result(new GetIncidentTemplateResponse { Items = seed.Clients.Any(c => c.Id == clientId) ? seed.IncidentTemplate : [] }, Json.Camel));
 
-        api.MapPost("/s3/upload-urls", async (HttpRequest request) =>
+        api.MapPut("/s3/upload-urls", async (HttpRequest request) =>
         {
             var slots = await Json.ReadAsync<S3UploadRequest>(request);
             var response = new S3UploadResponse();

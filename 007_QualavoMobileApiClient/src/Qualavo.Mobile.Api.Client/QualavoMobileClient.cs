@@ -149,7 +149,7 @@ public class QualavoMobileClient : IQualavoMobileClient, IDisposable
     {
         AssertInitialized();
 
-        using var request = new HttpRequestMessage(HttpMethod.Post, _settings.S3UploadUrl);
+        using var request = new HttpRequestMessage(HttpMethod.Put, _settings.S3UploadUrl);
         if (_metadata != null)
         {
             request.Headers.Add("device-metadata", JsonConvert.SerializeObject(_metadata));

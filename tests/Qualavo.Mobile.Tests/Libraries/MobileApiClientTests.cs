@@ -94,7 +94,7 @@ public class MobileApiClientTests
         var slots = await Client(handler).S3UploadRequestAsync(new Qualavo.Mobile.Api.Client.Models.S3UploadRequest { NumFiles = 1 }, new AuthToken { AccessToken = "tok" });
 
         var (request, body) = handler.Requests[0];
-        Assert.Equal(HttpMethod.Post, request.Method);
+        Assert.Equal(HttpMethod.Put, request.Method);
         Assert.Equal("Bearer tok", request.Headers.Authorization!.ToString());
         Assert.Contains("\"numFiles\":1", body);
         Assert.Equal("k", Assert.Single(slots).Key);
