@@ -1,6 +1,10 @@
+using System.Net;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Networking;
+using Microsoft.Maui.Storage;
+using Qualavo.GuardTours.Client;
 using Qualavo.Mobile.Shared.Helpers.Interfaces;
 using Qualavo.Mobile.Shared.Models.Enums;
 using Qualavo.Mobile.Shared.Models.Tours;
@@ -112,6 +116,43 @@ public class TourJobTests : AppHarness
         Assert.Equal([Guid.Parse(Entrance), Guid.Parse(MailRoom)], Saved(page).CheckpointResults.Select(c => c.Id));
         Assert.Empty(Get<ITourCacheService>().GetUnsyncedTourRouteExecutions());
         Assert.Equal([true, false], updating);
+    }
+
+    [Fact]
+    public async Task ACachedTourTheServerRefusesLeavesLaterProgressBeingSent()
+    {
+        var page = await StartTour();
+        Get<ITourCacheService>().AddUnsyncedTourRouteExecution(new CachedTour { TourId = Guid.NewGuid(), Route = new() }); // of no schedule the server knows
+        await Get<IDataSyncService>().SyncCachedTours();
+
+        await page.ProcessTagContent(Entrance);
+
+        Assert.Single(Saved(page).CheckpointResults);
+    }
+
+    [Fact]
+    public void APendingUploadsFileCutShortIsPassedOver()
+    {
+        File.WriteAllText(Path.Combine(FileSystem.AppDataDirectory, "pending_image_uploads.json"), """[{"Filename":"photo.jp""");
+
+        Assert.Empty(((FileUploadService)Get<IFileUploadService>()).PendingUploads);
+    }
+
+    [Fact]
+    public async Task AnExpiredUploadUrlRefusedByStorageIsRenewed()
+    {
+        await LogIn();
+        var folder = Directory.CreateDirectory(Path.Combine(FileSystem.AppDataDirectory, "uploads")).FullName;
+        File.WriteAllBytes(Path.Combine(folder, "photo.jpg"), [1, 2, 3]);
+        var puts = 0;
+        var storage = new FakeHttpHandler(_ => new HttpResponseMessage(++puts == 1 ? HttpStatusCode.Forbidden : HttpStatusCode.OK)); // the first URL has expired: S3 answers Forbidden
+        using var uploads = new FileUploadService(Get<ITourClient>(), Get<IConnectivityService>(), Get<IBackgroundTaskService>(), Get<ILogger<FileUploadService>>(), new HttpClient(storage), folder, folder);
+
+        await uploads.StartUploadProcessAsync(["photo.jpg"], Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+
+        await Until(() => uploads.PendingUploads.Count == 0);
+        Assert.Equal(2, storage.Requests.Count);
+        Assert.NotEqual(storage.Requests[0].Request.RequestUri, storage.Requests[1].Request.RequestUri);
     }
 
     [Fact]

@@ -75,6 +75,13 @@ public class BackgroundTaskService : IBackgroundTaskService
 
         lock (_tasks)
         {
+            if (task.Status == BackgroundTaskStatus.Completed)
+            {
+                // completed since the lookup: its steps start again as StartTask's would
+                task.CompletedSteps = 0;
+                task.Status = BackgroundTaskStatus.Started;
+            }
+
             task.TotalSteps = task.CompletedSteps + totalSteps;
             task.Description = description;
         }

@@ -3,6 +3,7 @@ using Qualavo.Mobile.Shared.Models;
 using Qualavo.Mobile.Shared.Services.Interfaces;
 using Qualavo.GuardTours.Client;
 using Qualavo.GuardTours.Contract.GetTourTaskImageUploadUrls;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Headers;
@@ -24,7 +25,7 @@ public class FileUploadService : IFileUploadService, IDisposable
     private readonly string _cacheDirectory;
     private List<FileUploadTask> _pendingUploads = new();
     private List<string> _processedFiles = new();
-    private IDictionary<string, CancellationTokenSource> _uploadCancellationTokens = new Dictionary<string, CancellationTokenSource>();
+    private IDictionary<string, CancellationTokenSource> _uploadCancellationTokens = new ConcurrentDictionary<string, CancellationTokenSource>();
 
     public IReadOnlyList<FileUploadTask> PendingUploads => _pendingUploads;
     public IReadOnlyList<string> ProcessedFiles => _processedFiles;
@@ -110,7 +111,10 @@ public class FileUploadService : IFileUploadService, IDisposable
                 };
 
                 _processedFiles.Add(filename);
-                _pendingUploads.Add(uploadTask);
+                lock (_pendingUploads)
+                {
+                    _pendingUploads.Add(uploadTask);
+                }
                 result.Add(uploadTask);
             }
         }
@@ -129,7 +133,7 @@ public class FileUploadService : IFileUploadService, IDisposable
     {
         foreach (var uploadTask in uploadTasks.ToList())
         {
-            if (!_uploadCancellationTokens.ContainsKey(uploadTask.Filename))
+            if (!_uploadCancellationTokens.TryGetValue(uploadTask.Filename, out var runningUpload) || runningUpload.IsCancellationRequested)
             {
                 _ = StartUploadAsync(uploadTask);
             }
@@ -138,6 +142,9 @@ public class FileUploadService : IFileUploadService, IDisposable
 
     private async Task StartUploadAsync(FileUploadTask uploadTask, bool isRetry = false, byte[] fileData = null)
     {
+        using var cancellationTokenSource = new CancellationTokenSource();
+        _uploadCancellationTokens[uploadTask.Filename] = cancellationTokenSource;
+
         try
         {
             var filePath = GetFilePath(uploadTask.Filename);
@@ -164,8 +171,6 @@ public class FileUploadService : IFileUploadService, IDisposable
 
             var sw = Stopwatch.StartNew();
 
-            using var cancellationTokenSource = new CancellationTokenSource();
-            _uploadCancellationTokens[uploadTask.Filename] = cancellationTokenSource;
             HttpResponseMessage response;
 
             try
@@ -181,14 +186,21 @@ public class FileUploadService : IFileUploadService, IDisposable
             sw.Stop();
             _logger.LogDebug("{callback} took {ms}ms. File size: {fileSize} bytes. Filename: {filename}", "_httpClient.SendAsync", sw.ElapsedMilliseconds, fileData.Length, uploadTask.Filename);
 
-            if (await HandleUploadResponseAsync(uploadTask, response, isRetry, fileData))
+            using (response)
             {
-                return;
+                if (await HandleUploadResponseAsync(uploadTask, response, isRetry, fileData))
+                {
+                    return;
+                }
             }
         }
         catch (Exception ex)
         {
             _logger.LogWarning(ex, "Error uploading image {filename}.", uploadTask.Filename);
+        }
+        finally
+        {
+            _uploadCancellationTokens.Remove(uploadTask.Filename);
         }
     }
 
@@ -238,7 +250,7 @@ public class FileUploadService : IFileUploadService, IDisposable
             return true;
         }
 
-        if (response.StatusCode == HttpStatusCode.Unauthorized && !isRetry)
+        if ((response.StatusCode is HttpStatusCode.Unauthorized or HttpStatusCode.Forbidden) && !isRetry)
         {
             var presignedUrl = await GetPresignedUrlAsync(uploadTask);
             if (string.IsNullOrEmpty(presignedUrl))
@@ -274,7 +286,10 @@ public class FileUploadService : IFileUploadService, IDisposable
 
     private void RemovePendingUpload(FileUploadTask uploadTask)
     {
-        _pendingUploads.Remove(uploadTask);
+        lock (_pendingUploads)
+        {
+            _pendingUploads.Remove(uploadTask);
+        }
         _backgroundTaskService.UpdateRemainingSteps(PendingUploadsTaskId, _pendingUploads.Count);
         SavePendingUploads();
     }
@@ -283,8 +298,15 @@ public class FileUploadService : IFileUploadService, IDisposable
     {
         if (File.Exists(_uploadTasksFilePath))
         {
-            var json = File.ReadAllText(_uploadTasksFilePath);
-            _pendingUploads = Newtonsoft.Json.JsonConvert.DeserializeObject<List<FileUploadTask>>(json);
+            try
+            {
+                var json = File.ReadAllText(_uploadTasksFilePath);
+                _pendingUploads = Newtonsoft.Json.JsonConvert.DeserializeObject<List<FileUploadTask>>(json) ?? new();
+            }
+            catch (Exception ex)
+            {
+                _logger.LogWarning(ex, "Error loading pending uploads.");
+            }
         }
 
         if (_pendingUploads?.Count > 0)
@@ -295,7 +317,11 @@ public class FileUploadService : IFileUploadService, IDisposable
 
     private void SavePendingUploads()
     {
-        var json = Newtonsoft.Json.JsonConvert.SerializeObject(_pendingUploads);
+        string json;
+        lock (_pendingUploads)
+        {
+            json = Newtonsoft.Json.JsonConvert.SerializeObject(_pendingUploads);
+        }
 
         try
         {

@@ -156,7 +156,7 @@ namespace Qualavo.Mobile.Services
                 catch (HttpRequestConnectionException e)
                 {
                     _logger.LogWarning(e, "Failed to sync completed tour. Network error.");
-                    HandleNetworkRequestConnectivityFailure(isTourCompleted: true);
+                    await HandleNetworkRequestConnectivityFailure(isTourCompleted: true);
                     CacheTourData(tourContract);
                 }
                 catch (Exception e)
@@ -214,7 +214,7 @@ namespace Qualavo.Mobile.Services
                 catch (HttpRequestConnectionException e)
                 {
                     _logger.LogWarning(e, "Failed to sync paused progress. Network error.");
-                    HandleNetworkRequestConnectivityFailure();
+                    await HandleNetworkRequestConnectivityFailure();
                     CacheTourData(tourContract);
                 }
                 finally
@@ -272,7 +272,7 @@ namespace Qualavo.Mobile.Services
                 catch (HttpRequestConnectionException e)
                 {
                     _logger.LogWarning(e, "Failed to sync tour progress. Network error.");
-                    HandleNetworkRequestConnectivityFailure();
+                    await HandleNetworkRequestConnectivityFailure();
                     CacheTourData(tourContract);
                 }
                 catch (Exception e)
@@ -403,7 +403,7 @@ namespace Qualavo.Mobile.Services
             catch (HttpRequestConnectionException e)
             {
                 _logger.LogAdaptive(e, "Failed to sync tour progress. Network error.");
-                HandleNetworkRequestConnectivityFailure();
+                await HandleNetworkRequestConnectivityFailure();
             }
             catch (Exception e)
             {
@@ -415,9 +415,14 @@ namespace Qualavo.Mobile.Services
         {
             _isSyncingTour = true;
             
-            await _toursService.UpdateTour(cachedTour);
-            
-            _isSyncingTour = false;
+            try
+            {
+                await _toursService.UpdateTour(cachedTour);
+            }
+            finally
+            {
+                _isSyncingTour = false;
+            }
             _tourCacheService.RemoveUnsyncedTourRouteExecution(cachedTour.TourId);
         }
 
