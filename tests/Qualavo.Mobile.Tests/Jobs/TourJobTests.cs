@@ -1,7 +1,10 @@
+using System.Globalization;
+using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Networking;
 using Qualavo.Mobile.Shared.Helpers.Interfaces;
+using Qualavo.Mobile.Shared.Lists;
 using Qualavo.Mobile.Shared.Models.Enums;
 using Qualavo.Mobile.Shared.Models.Tours;
 using Qualavo.Mobile.Shared.Services;
@@ -77,6 +80,53 @@ public class TourJobTests : AppHarness
         var result = Saved(page).CheckpointResults.Single();
         Assert.Equal((mailRoom.Id, true, mailRoom.SkipReason), (result.Id, result.IsSkipped, result.SkipReason));
         Assert.Equal(GuardTours.Contract.Common.Enums.CheckpointTaskStatus.Skipped, result.TaskResults.Single().Status);
+    }
+
+    [Fact]
+    public async Task ScansArrivingWhileOneIsHandledAreIgnoredAndTheScanPlaceIsKeptInAnyCulture()
+    {
+        var page = await StartTour();
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        try
+        {
+            DeviceState.SetPosition(40.7131, -74.0059, accuracy: 20); // the scan waits for a better fix
+            page.BarcodeScanned(Entrance);
+            page.BarcodeScanned(Entrance);
+            page.BarcodeScanned(MailRoom);
+            await Until(() => !page.IsHandlingTag);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+            DeviceState.SetPosition(Latitude, Longitude);
+        }
+
+        var entrance = page.TourRoute.Tags[0];
+        Assert.Equal((40.7131, -74.0059), (entrance.Latitude, entrance.Longitude));
+        Assert.Null(page.TourRoute.Tags[1].ScannedTimeLocal);
+    }
+
+    [Fact]
+    public async Task TourPageWhoseExpectedDateDoesNotParseShowsAnErrorAlert()
+    {
+        var tour = (await StartTour()).TourRoute;
+        var page = ActivatorUtilities.CreateInstance<ExecuteTourPageViewModel>(App, new Navigation());
+
+        var init = page.Initialize("Lobby Perimeter", tour.TourRouteId.ToString(), tour.TourId.ToString(), DateTime.Now.ToString("s"), false);
+        await Until(() => init.IsFaulted || DeviceState.Alerts.Any(a => a.Message == "There was an error retrieving your tour details"));
+        DeviceState.AnswerAlert(false);
+        await init;
+    }
+
+    [Fact]
+    public async Task TourTileRendersBeforeItsTourIsAssigned()
+    {
+        await using var ui = Ui();
+
+        var tile = ui.Render<GuardTour>();
+
+        Assert.Equal("", tile.Find("label").TextContent);
     }
 
     [Fact]

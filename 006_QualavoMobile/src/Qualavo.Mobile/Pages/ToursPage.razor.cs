@@ -276,7 +276,7 @@ namespace Qualavo.Mobile.Pages
                     return;
                 }
 
-                if ((tour.TourRequiredCompletionDate ?? DateTime.UtcNow).ToUniversalTime() < DateTime.UtcNow)
+                if (tour.TourRequiredCompletionDate?.ToUniversalTime() < DateTime.UtcNow)
                 {
                     // Expired tour
                     TourExpirationDate = tour.TourRequiredCompletionDate;

@@ -227,7 +227,7 @@ public partial class ExecuteTourPageViewModel : BaseConnectivityViewModel
         catch (Exception e)
         {
             _logger.LogError(e, "Failed to initialize tour. {message} - Expected Start: {ExpectedTourDate} - {tourRoute}", e.Message,
-                DateTime.ParseExact(ExpectedTourDate, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture),
+                ExpectedTourDate,
                 string.Format("TourRouteId: {0}, StartTime: {1}, ExpectedTours: {2}",
                     TourRoute?.TourRouteId, TourRoute?.StartTime, string.Join("; ", TourRoute?.ExpectedTours?.Select(et =>
                         string.Format("StartTimeLocal: {0}, EndTimeLocal: {1}, Days: {2}", et.StartTimeLocal, et.EndTimeLocal, et.Days)) ?? Enumerable.Empty<string>())));
@@ -420,6 +420,8 @@ public partial class ExecuteTourPageViewModel : BaseConnectivityViewModel
 
     public async void BarcodeScanned(string tagContents)
     {
+        if (IsHandlingTag) return;
+
         try
         {
             if (!IsHandlingTag)
@@ -560,7 +562,7 @@ public partial class ExecuteTourPageViewModel : BaseConnectivityViewModel
 
             // sync data with api
             var location = await _geolocationService.GetLocationAsync();
-            foundTag.Location = $"{location?.Latitude},{location?.Longitude}";
+            foundTag.Location = FormattableString.Invariant($"{location?.Latitude},{location?.Longitude}");
 
             await _dataSyncService.SyncTourProgress(TourRoute, _tourStart, !skipped);
 

@@ -70,7 +70,7 @@ namespace Qualavo.Mobile.BasePages
             var nextTour = await GetNextTour();
             if (nextTour == null)
             {
-                ShowShiftInactive();
+                await MonitorShiftIfNoTour();
                 return;
             }
 

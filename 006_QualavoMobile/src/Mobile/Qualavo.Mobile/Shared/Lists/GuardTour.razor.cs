@@ -31,7 +31,7 @@ namespace Qualavo.Mobile.Shared.Lists
             __builder.AddAttribute(4, "class", "fw-bold pb-4px");
             __builder.AddAttribute(5, "style", "font-size: 16px;");
             __builder.AddAttribute(6, ScopeId);
-            __builder.AddContent(7, AvailableTour.TourRouteName);
+            __builder.AddContent(7, AvailableTour?.TourRouteName);
             __builder.CloseElement();
 
             if (AvailableTour != null)

@@ -57,7 +57,7 @@ namespace Qualavo.Mobile.Services
             }
             catch (Exception e)
             {
-                _logger.LogInformation(e.Message, e);
+                _logger.LogInformation(e, e.Message);
             }
         }
 
