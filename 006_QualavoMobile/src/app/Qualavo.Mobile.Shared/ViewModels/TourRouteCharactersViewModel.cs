@@ -4,7 +4,7 @@ namespace Qualavo.Mobile.Shared.ViewModels;
 
 /// <summary>
 /// Base of the pages that run a tour: the busy state (from <see cref="Qualavo.Mobile.BaseViewModel"/>), the tour in hand
-/// and the temporary files the page leaves behind, cleared when the page is disposed.
+/// and the <see cref="FileService"/> of the temporary files it leaves behind, which the page clears in its <c>Dispose(bool)</c>.
 /// </summary>
 public class TourRouteCharactersViewModel : Qualavo.Mobile.BaseViewModel, IDisposable
 {
