@@ -41,8 +41,8 @@ public class AutoMapperConfig
                 .ReverseMap();
             
             cfg.CreateMap<IncidentFileDto, Telerik.Blazor.Components.FileSelectFileInfo>()
-                .ForMember(f => f.Extension, i => i.MapFrom(f => f.Filename.Substring(f.Filename.LastIndexOf('.'), f.Filename.Length - f.Filename.LastIndexOf('.'))))
-                .ForMember(f => f.Name, i => i.MapFrom(f => f.Filename.Substring(0, f.Filename.LastIndexOf('.'))));
+                .ForMember(f => f.Extension, i => i.MapFrom(f => Path.GetExtension(f.Filename)))
+                .ForMember(f => f.Name, i => i.MapFrom(f => Path.GetFileNameWithoutExtension(f.Filename)));
 
             // Login
             cfg.CreateMap<VerifyPinAuthenticationResponse.EmployeeScheduleItem, EmployeeSchedule>();

@@ -5,6 +5,7 @@ using Microsoft.Maui.Networking;
 using Qualavo.Mobile.Pages;
 using Qualavo.Mobile.Questions.Models;
 using Qualavo.Mobile.Shared;
+using Qualavo.Mobile.Shared.Models;
 using Qualavo.Mobile.Shared.Models.Tours;
 using Qualavo.Mobile.Shared.Services;
 using Qualavo.Mobile.Shared.Services.Interfaces;
@@ -125,6 +126,66 @@ public class IncidentJobTests : AppHarness
         Assert.False(tour.Validate());
         tour.Answer.Value.CheckpointIds.Add(Guid.NewGuid());
         Assert.True(tour.Validate());
+    }
+
+    [Fact]
+    public async Task ItemWithAnEmptyRequirementsListIsAskedAsATopLevelQuestion()
+    {
+        await using var ui = await LoggedInUi();
+        Server.State.Seed.IncidentTemplate.Single(i => i.Key == "reportTitle").Requirements = [];
+        var report = Render(ui);
+
+        await Press(report, "Report Incident");
+
+        Assert.Equal(2, report.FindAll("label.error").Count(l => l.TextContent.Contains("Please answer the question")));
+    }
+
+    [Fact]
+    public async Task ChangedCategoryOrTourDropsTheTypeOrCheckpointsOfTheOldOne()
+    {
+        await using var ui = await LoggedInUi();
+        foreach (var route in Server.State.Seed.TourRoutes.Where(r => r.Name is "Lobby Perimeter" or "Roof Check")) // both under way
+        {
+            var tourId = Guid.NewGuid();
+            Server.State.Tours[tourId] = new() { TourId = tourId, ScheduleId = Get<IStorageService>().GetScheduleId(), Route = Server.State.Route(route) };
+        }
+        await ui.Services.GetRequiredService<IClientSettingsService>().SetupMobileClient("ABC-D"); // the tours' client settings, as the login screen sets them
+        var report = Render(ui, Guid.Parse("70000000-0000-4000-8000-000000000001"), Guid.Parse("c0000000-0000-4000-8000-000000000002"));
+        Answer(report); // Security, Vandalism
+        AngleSharp.Dom.IElement Select(string emptyText) => report.FindAll("select").Single(s => s.QuerySelector("option")?.TextContent == emptyText);
+        report.WaitForState(() => report.FindAll("option").Count(o => o.TextContent is "Safety" or "Roof Check") == 2, TimeSpan.FromSeconds(10));
+
+        Select("Select an incident category").Change("0"); // Safety
+        var type = Question<IncidentTypeTagQuestion>(report, "incidentType").Answer.Value;
+        Assert.Equal((1, null), (type.IncidentCategoryId, type.IncidentTypeId));
+
+        Select("Select a tour").Change(report.FindAll("option").Single(o => o.TextContent == "Roof Check").GetAttribute("value"));
+        var tour = Question<AssociatedTourTagQuestion>(report, "associatedTour");
+        Assert.Empty(tour.Answer.Value.CheckpointIds);
+        Assert.False(tour.Validate());
+    }
+
+    [Fact]
+    public async Task ReportWhosePhotoCannotBeUploadedStaysOpenAndASavedOneClosesOnce()
+    {
+        await using var ui = await LoggedInUi();
+        var closed = 0;
+        var report = ui.Render<IncidentReport>(p => p.Add(r => r.CloseModal, () => closed++));
+        report.WaitForState(() => report.FindAll(".question").Count > 0);
+        Answer(report);
+        report.Instance.ViewModel.Files.Add(new IncidentFileDto { Filename = "dock.jpg", FileContent = [1, 2, 3] });
+        var settings = Get<IQualavoMobileSettingsProvider>().GetSettings();
+        var slots = settings.S3UploadUrl;
+        settings.S3UploadUrl += "-gone"; // the upload-slot request fails
+
+        await Press(report, "Report Incident");
+        Assert.Empty(Server.State.Incidents);
+        Assert.Equal(0, closed);
+
+        settings.S3UploadUrl = slots;
+        await Press(report, "Report Incident");
+        report.WaitForAssertion(() => Assert.Single(Assert.Single(Server.State.Incidents).Files), TimeSpan.FromSeconds(10));
+        Assert.Equal(1, closed);
     }
 
     [Fact]

@@ -13,9 +13,9 @@ public class ContactsModal : BaseModalModel
     [Parameter]
     public string? ProvisioningCode { get; set; }
 
-    private string? EscapedLocationName => LocationName?.Replace(" ", "%20") ?? string.Empty;
+    private string? EscapedLocationName => Uri.EscapeDataString(LocationName ?? string.Empty);
     private string? MailToSubject => EscapedLocationName + "%20Guard%20Support%20Request";
-    private string? MailToBody => $"{EscapedLocationName}%0A%0D{Pin}%0A%0D{ProvisioningCode}";
+    private string? MailToBody => $"{EscapedLocationName}%0A%0D{Uri.EscapeDataString(Pin ?? string.Empty)}%0A%0D{Uri.EscapeDataString(ProvisioningCode ?? string.Empty)}";
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {

@@ -109,6 +109,7 @@ public class AssociatedTourTagQuestionComponent : ComponentBase
             Guid.TryParse(e.ToString(), out var tourRouteId))
         {
             SelectedTour = Tours.FirstOrDefault(t => t.TourRouteId == tourRouteId);
+            TagQuestion.Answer.Value.CheckpointIds = TagQuestion.Answer.Value.CheckpointIds?.Where(id => SelectedTour?.Checkpoints.Any(c => c.CheckpointId == id) == true).ToList();
         }
         else
         {

@@ -183,6 +183,11 @@ public class GuardInfoService : IGuardInfoService
         catch (Exception e)
         {
             _logger.LogAdaptive(e, "Error uploading files.");
+            if (files?.Any() == true)
+            {
+                errorMessages.Add("", "Unable to upload files.");
+                return errorMessages;
+            }
         }
 
         _logger.LogDebug("{callback} took {ms}ms.", "client.S3UploadRequestAsync", sw.ElapsedMilliseconds);

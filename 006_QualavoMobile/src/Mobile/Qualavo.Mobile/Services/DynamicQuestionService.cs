@@ -153,7 +153,7 @@ public class DynamicQuestionService : IDynamicQuestionService
         question.Key = item.Key;
         question.QuestionText = item.Label;
         question.IsRequired = item.IsRequired ?? false;
-        question.IsVisible = item.Requirements?.Any() ?? true;
+        question.IsVisible = item.Requirements?.Any(r => r.Values?.Any() == true) != true;
         question.ChildQuestions = GetQuestions(childQuestions, true);
         question.InputType = item.InputType;
 

@@ -362,7 +362,5 @@ public partial class  IncidentReport : Qualavo.Mobile.BaseViewModel
         }
 
         GuardInfoService.SaveIncidentDraft(null);
-
-        CloseModal.InvokeAsync();
     }
 }

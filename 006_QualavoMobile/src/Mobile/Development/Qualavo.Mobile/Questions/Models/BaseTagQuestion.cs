@@ -125,6 +125,7 @@ public abstract class BaseTagQuestion<T> : ITagQuestion<T>, INotifyPropertyChang
                 return;
             }
 
+            Answer.AnswerChanged -= _answerChangedHandler;
             _answerChangedHandler = value;
             OnPropertyChanged(nameof(AnswerChangedHandler));
 
@@ -266,7 +267,7 @@ public abstract class BaseTagQuestion<T> : ITagQuestion<T>, INotifyPropertyChang
     {
         Answer.AnswerChanged += (sender, e) =>
         {
-            AnsweredDateTime = Answer.Value as string is null || !string.IsNullOrWhiteSpace(Answer.Value as string) ? DateTime.Now : null;
+            AnsweredDateTime = Answer.Value is not null && (Answer.Value as string is null || !string.IsNullOrWhiteSpace(Answer.Value as string)) ? DateTime.Now : null;
             // On answer changed, handle child questions with visibility dependent on this question's answer
             if (ChildQuestions != null)
             {

@@ -39,7 +39,7 @@ namespace Qualavo.Mobile.Questions
                 builder.AddComponentParameter(7, "TextField", "Name");
                 builder.AddComponentParameter(8, "ValueField", "Id");
                 builder.AddComponentParameter(9, "Value", TagQuestion.Answer.Value.IncidentCategoryId);
-                builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<int?>(this, value => TagQuestion.Answer.Value.IncidentCategoryId = value));
+                builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<int?>(this, value => TagQuestion.Answer.Value = new IncidentTypeSelection { IncidentCategoryId = value }));
                 builder.AddComponentParameter(11, "ValueExpression", (Expression<Func<int?>>)(() => TagQuestion.Answer.Value.IncidentCategoryId));
                 builder.CloseComponent();
 
