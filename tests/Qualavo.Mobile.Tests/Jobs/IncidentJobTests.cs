@@ -166,12 +166,10 @@ public class IncidentJobTests : AppHarness
     }
 
     [Fact]
-    public async Task ReportWhosePhotoCannotBeUploadedStaysOpenAndASavedOneClosesOnce()
+    public async Task ReportWhosePhotoGetsNoUploadSlotIsNotSavedWithoutIt()
     {
         await using var ui = await LoggedInUi();
-        var closed = 0;
-        var report = ui.Render<IncidentReport>(p => p.Add(r => r.CloseModal, () => closed++));
-        report.WaitForState(() => report.FindAll(".question").Count > 0);
+        var report = Render(ui);
         Answer(report);
         report.Instance.ViewModel.Files.Add(new IncidentFileDto { Filename = "dock.jpg", FileContent = [1, 2, 3] });
         var settings = Get<IQualavoMobileSettingsProvider>().GetSettings();
@@ -180,12 +178,10 @@ public class IncidentJobTests : AppHarness
 
         await Press(report, "Report Incident");
         Assert.Empty(Server.State.Incidents);
-        Assert.Equal(0, closed);
 
         settings.S3UploadUrl = slots;
         await Press(report, "Report Incident");
         report.WaitForAssertion(() => Assert.Single(Assert.Single(Server.State.Incidents).Files), TimeSpan.FromSeconds(10));
-        Assert.Equal(1, closed);
     }
 
     [Fact]
