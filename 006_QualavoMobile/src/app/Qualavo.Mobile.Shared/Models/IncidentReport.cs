@@ -362,5 +362,7 @@ public partial class  IncidentReport : Qualavo.Mobile.BaseViewModel
         }
 
         GuardInfoService.SaveIncidentDraft(null);
+
+        CloseModal.InvokeAsync();
     }
 }
