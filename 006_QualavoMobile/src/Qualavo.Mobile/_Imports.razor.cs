@@ -1,6 +1,0 @@
-using Microsoft.AspNetCore.Components;
-
-namespace Qualavo.Mobile;
-
-public class _Imports : ComponentBase {
-}

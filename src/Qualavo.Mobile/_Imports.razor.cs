@@ -1,0 +1,6 @@
+using Microsoft.AspNetCore.Components;
+
+namespace Qualavo.Mobile;
+
+public partial class _Imports {
+}
