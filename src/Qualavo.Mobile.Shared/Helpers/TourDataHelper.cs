@@ -85,7 +85,7 @@ public class TourDataHelper : ITourDataHelper
     /// </summary>
     private Tour CreateNewAppTour(TourAvailableV2 availableTour)
     {
-        var appTour = new Tour
+        return new Tour
         {
             ActualTourStartDate = availableTour.ActualStartTimeLocal,
             TourId = availableTour.TourId is null || availableTour.TourId == Guid.Empty ? Guid.NewGuid() : availableTour.TourId.Value,
@@ -96,8 +96,6 @@ public class TourDataHelper : ITourDataHelper
             Name = availableTour.TourRouteName,
             StartingPoint = availableTour.StartingPoint
         };
-        
-        return appTour;
     }
 
     /// <summary>
