@@ -66,7 +66,7 @@ public static class GuardToursApi
             foreach (var route in routes)
             {
                 var startingPoint = seed.TourRoutes.Single(r => r.Id == route.Id).StartingPoint;
-                foreach (var expected in route.ExpectedTours.Where(e => e.Days.HasFlag((TourDayOfWeek)Window(e, schedule).Start.DayOfWeek.MapDayOfWeekToTourDayOFWeek())))
+                foreach (var expected in route.ExpectedTours.Where(e => e.Days.HasFlag((TourDayOfWeek)Window(e, schedule).Start.DayOfWeek.MapDayOfWeekToTourDayOfWeek())))
                 {
                     var (start, end) = Window(expected, schedule);
                     var saved = existing.FirstOrDefault(t => t.Route.Id == route.Id && t.MatchedExpectedTour?.StartTimeLocal == expected.StartTimeLocal);

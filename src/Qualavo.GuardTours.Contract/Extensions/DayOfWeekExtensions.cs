@@ -4,7 +4,7 @@ namespace Qualavo.GuardTours.Contract.Extensions;
 
 public static class DayOfWeekExtensions
 {
-    public static TourDayOfWeek MapDayOfWeekToTourDayOFWeek(this DayOfWeek value)
+    public static TourDayOfWeek MapDayOfWeekToTourDayOfWeek(this DayOfWeek value)
     {
         return value switch
         {

@@ -25,7 +25,7 @@ public static class TourDayOfWeekExtensions
         };
     }
 
-    public static DayOfWeek? MapTourDayOfWeekToDayOFWeek(this TourDayOfWeek value)
+    public static DayOfWeek? MapTourDayOfWeekToDayOfWeek(this TourDayOfWeek value)
     {
         return value switch
         {

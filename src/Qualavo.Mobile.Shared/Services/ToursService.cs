@@ -123,7 +123,7 @@ namespace Qualavo.Mobile.Shared.Services
 
         public ExpectedTours GetMatchedExpectedTour(DateTime expectedTourDate, TourRoute? tourRoute)
         {
-            var tourDay = expectedTourDate.DayOfWeek.MapDayOfWeekToTourDayOFWeek();
+            var tourDay = expectedTourDate.DayOfWeek.MapDayOfWeekToTourDayOfWeek();
             var expectedTour = tourRoute?.ExpectedTours?.FirstOrDefault(route => (route.Days & tourDay) == tourDay &&
                                                                                     DateTime.Parse(route.StartTimeLocal)
                                                                                         .TimeOfDay ==

@@ -331,7 +331,7 @@ public partial class ExecuteTourPageViewModel : BaseConnectivityViewModel
 
         if (TourRoute != null)
         {
-            matchedExpectedTour.Days = DateTime.Now.DayOfWeek.MapDayOfWeekToTourDayOFWeek();
+            matchedExpectedTour.Days = DateTime.Now.DayOfWeek.MapDayOfWeekToTourDayOfWeek();
             TourRoute.MatchedExpectedTour = matchedExpectedTour;
         }
     }

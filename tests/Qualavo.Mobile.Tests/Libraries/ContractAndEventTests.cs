@@ -41,13 +41,13 @@ public class ContractAndEventTests
     public void Tour_days_convert_to_and_from_DayOfWeek_and_wrap_around_the_week()
     {
         foreach (var day in Enum.GetValues<DayOfWeek>())
-            Assert.Equal(day, day.MapDayOfWeekToTourDayOFWeek().MapTourDayOfWeekToDayOFWeek());
+            Assert.Equal(day, day.MapDayOfWeekToTourDayOfWeek().MapTourDayOfWeekToDayOfWeek());
 
         Assert.Equal(TourDayOfWeek.Sunday, TourDayOfWeek.Saturday.NextDay());
         Assert.Equal(TourDayOfWeek.Saturday, TourDayOfWeek.Sunday.PreviousDay());
         Assert.Equal(TourDayOfWeek.Wednesday, TourDayOfWeek.Tuesday.NextDay());
         Assert.True((TourDayOfWeek.Monday | TourDayOfWeek.Friday).Includes(TourDayOfWeek.Friday));
-        Assert.Null(TourDayOfWeek.None.MapTourDayOfWeekToDayOFWeek());
+        Assert.Null(TourDayOfWeek.None.MapTourDayOfWeekToDayOfWeek());
     }
 
     [Fact]
