@@ -5,7 +5,7 @@ namespace Qualavo.GuardTours.Contract;
 public interface IPickListService
 {
     #region Template PickLists
-    Task<GetClientLocationPickListResponse> GetClientLocationPickListAsnyc(int clientId);
+    Task<GetClientLocationPickListResponse> GetClientLocationPickListAsync(int clientId);
     Task<GetClientPickListResponse> GetClientPickListAsync(int customerId);
     Task<GetClientWithIdPickListResponse> GetClientWithIdsPickListAsync(int customerId);
     Task<GetTourTemplatePickListResponse> GetTourTemplatePickListAsync(int customerId, Guid clientUuid, Guid? locationUuid, bool includeDeleted);
