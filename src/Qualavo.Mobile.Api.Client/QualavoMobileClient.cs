@@ -117,10 +117,9 @@ public class QualavoMobileClient : IQualavoMobileClient, IDisposable
 
     private static HashSet<string> GetVersionInfo(System.Net.Http.Headers.HttpResponseHeaders headers, string headerName)
     {
-        var s = headers.Where(h =>
+        return headers.Where(h =>
             h.Key != null && h.Key.Equals(headerName, StringComparison.OrdinalIgnoreCase) &&
             h.Value.First() != null).SelectMany(x => x.Value.First()?.Split(",")).Select(x => x.Trim()).ToHashSet();
-        return s;
     }
 
     public async Task<AuthToken?> AuthorizeAsync(VerifyPinAuthenticationRequest requestData)
