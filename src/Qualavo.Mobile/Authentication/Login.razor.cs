@@ -45,10 +45,10 @@ namespace Qualavo.Mobile.Authentication
         private string? _pinCharacterTwo;
         private string? _pinCharacterThree;
         private string? _pinCharacterFour;
-        private string? _takeoverTakeoverPinCharacterOne;
-        private string? _takeoverTakeoverPinCharacterTwo;
-        private string? _takeoverTakeoverPinCharacterThree;
-        private string? _takeoverTakeoverPinCharacterFour;
+        private string? _takeoverPinCharacterOne;
+        private string? _takeoverPinCharacterTwo;
+        private string? _takeoverPinCharacterThree;
+        private string? _takeoverPinCharacterFour;
         private int? _takeoverId;
         private IEnumerable<EmployeeSchedule> _employeeSchedules;
         private IEnumerable<TakeoverSchedule> _takeoverSchedules;
@@ -470,15 +470,15 @@ namespace Qualavo.Mobile.Authentication
         /// </summary>
         public string? TakeoverPinCharacterOne
         {
-            get => _takeoverTakeoverPinCharacterOne;
+            get => _takeoverPinCharacterOne;
             set
             {
-                if (string.Equals(_takeoverTakeoverPinCharacterOne, value, System.StringComparison.Ordinal))
+                if (string.Equals(_takeoverPinCharacterOne, value, System.StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                _takeoverTakeoverPinCharacterOne = ParseCharacter(value);
+                _takeoverPinCharacterOne = ParseCharacter(value);
                 OnPropertyChanged(nameof(TakeoverPinCharacterOne));
             }
         }
@@ -488,15 +488,15 @@ namespace Qualavo.Mobile.Authentication
         /// </summary>
         public string? TakeoverPinCharacterTwo
         {
-            get => _takeoverTakeoverPinCharacterTwo;
+            get => _takeoverPinCharacterTwo;
             set
             {
-                if (string.Equals(_takeoverTakeoverPinCharacterTwo, value, System.StringComparison.Ordinal))
+                if (string.Equals(_takeoverPinCharacterTwo, value, System.StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                _takeoverTakeoverPinCharacterTwo = ParseCharacter(value);
+                _takeoverPinCharacterTwo = ParseCharacter(value);
                 OnPropertyChanged(nameof(TakeoverPinCharacterTwo));
             }
         }
@@ -506,15 +506,15 @@ namespace Qualavo.Mobile.Authentication
         /// </summary>
         public string? TakeoverPinCharacterThree
         {
-            get => _takeoverTakeoverPinCharacterThree;
+            get => _takeoverPinCharacterThree;
             set
             {
-                if (string.Equals(_takeoverTakeoverPinCharacterThree, value, System.StringComparison.Ordinal))
+                if (string.Equals(_takeoverPinCharacterThree, value, System.StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                _takeoverTakeoverPinCharacterThree = ParseCharacter(value);
+                _takeoverPinCharacterThree = ParseCharacter(value);
                 OnPropertyChanged(nameof(TakeoverPinCharacterThree));
             }
         }
@@ -524,15 +524,15 @@ namespace Qualavo.Mobile.Authentication
         /// </summary>
         public string? TakeoverPinCharacterFour
         {
-            get => _takeoverTakeoverPinCharacterFour;
+            get => _takeoverPinCharacterFour;
             set
             {
-                if (string.Equals(_takeoverTakeoverPinCharacterFour, value, System.StringComparison.Ordinal))
+                if (string.Equals(_takeoverPinCharacterFour, value, System.StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                _takeoverTakeoverPinCharacterFour = ParseCharacter(value);
+                _takeoverPinCharacterFour = ParseCharacter(value);
                 OnPropertyChanged(nameof(TakeoverPinCharacterFour));
             }
         }
