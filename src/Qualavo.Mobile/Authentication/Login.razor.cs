@@ -1102,8 +1102,8 @@ namespace Qualavo.Mobile.Authentication
         /// <returns>The <see cref="string"/></returns>
         private string FormatTakeoverOption(DateTime? startDateLocal, DateTime? endDateLocal, int? assignedEmployeeId, string? assignedEmployeeFirstName, string? assignedEmployeeLastName)
         {
-            var splitAssignedEmployeeId = assignedEmployeeId.HasValue ? $" ({assignedEmployeeFirstName} {assignedEmployeeLastName})" : " (Unfilled)";
-            return startDateLocal.HasValue && endDateLocal.HasValue ? $"{startDateLocal.Value:H:mm} - {endDateLocal.Value:H:mm}{splitAssignedEmployeeId}" : string.Empty;
+            var assignedEmployeeText = assignedEmployeeId.HasValue ? $" ({assignedEmployeeFirstName} {assignedEmployeeLastName})" : " (Unfilled)";
+            return startDateLocal.HasValue && endDateLocal.HasValue ? $"{startDateLocal.Value:H:mm} - {endDateLocal.Value:H:mm}{assignedEmployeeText}" : string.Empty;
         }
 
         #endregion Split From: RenderArea
