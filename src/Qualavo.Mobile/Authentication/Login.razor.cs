@@ -1049,8 +1049,6 @@ namespace Qualavo.Mobile.Authentication
 
         #endregion Permission request modal window
 
-        #region Split From: RenderArea
-
         /// <summary>
         /// The OnAfterRenderAsync
         /// </summary>
@@ -1105,8 +1103,6 @@ namespace Qualavo.Mobile.Authentication
             var assignedEmployeeText = assignedEmployeeId.HasValue ? $" ({assignedEmployeeFirstName} {assignedEmployeeLastName})" : " (Unfilled)";
             return startDateLocal.HasValue && endDateLocal.HasValue ? $"{startDateLocal.Value:H:mm} - {endDateLocal.Value:H:mm}{assignedEmployeeText}" : string.Empty;
         }
-
-        #endregion Split From: RenderArea
 
         /// <summary>
         /// Gets or sets the ClientSettingsService
