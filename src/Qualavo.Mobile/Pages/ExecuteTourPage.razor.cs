@@ -44,7 +44,7 @@ public class ExecuteTourPage : BaseVMComponent<ExecuteTourPageViewModel>
     [Parameter]
     public string ExpectedTourDate { get; set; } = string.Empty;
     
-    public TelerikNotification? PhotoDeletedNotifcation { get; set; }
+    public TelerikNotification? PhotoDeletedNotification { get; set; }
 
     [Inject]
     public override ExecuteTourPageViewModel ViewModel { get; set; } = null!;
@@ -466,7 +466,7 @@ public class ExecuteTourPage : BaseVMComponent<ExecuteTourPageViewModel>
             builder.AddComponentParameter(147, "OnClose", EventCallback.Factory.Create(this, () => ViewModel.SaveQuestions(false)));
             builder.AddComponentParameter(148, "ShowAlertMessage", EventCallback.Factory.Create<string>(this, message =>
             {
-                PhotoDeletedNotifcation?.Show(new NotificationModel { Text = message, Closable = false });
+                PhotoDeletedNotification?.Show(new NotificationModel { Text = message, Closable = false });
             }));
             builder.AddComponentParameter(149, "OnComplete", EventCallback.Factory.Create(this, () => ViewModel.SaveQuestions(true)));
             builder.CloseComponent();
@@ -537,7 +537,7 @@ public class ExecuteTourPage : BaseVMComponent<ExecuteTourPageViewModel>
         builder.OpenComponent<TelerikNotification>(184);
         builder.AddComponentParameter(185, "HorizontalPosition", NotificationHorizontalPosition.Center);
         builder.AddComponentParameter(186, "Class", "alertToast");
-        builder.AddComponentReferenceCapture(187, value => PhotoDeletedNotifcation = (TelerikNotification)value);
+        builder.AddComponentReferenceCapture(187, value => PhotoDeletedNotification = (TelerikNotification)value);
         builder.CloseComponent();
     }
 }
