@@ -32,7 +32,7 @@ namespace Qualavo.Mobile.Pages
         private DateTime? _endDateLocal;
         private DateTime? _startDateUtc;
         private DateTime? _endDateUtc;
-        private DateTime? _lastPunchDateTime;
+        private DateTime? _lastPunchDateTimeLocal;
         private bool _isClockedIn;
         private GpsInfo? _shiftGpsLocationInfo;
         private LocationInfo? _currentLocation;
@@ -178,11 +178,11 @@ namespace Qualavo.Mobile.Pages
 
         public DateTime? LastPunchDateTimeLocal
         {
-            get => _lastPunchDateTime;
+            get => _lastPunchDateTimeLocal;
             set
             {
-                if (_lastPunchDateTime.Equals(value)) return;
-                _lastPunchDateTime = value;
+                if (_lastPunchDateTimeLocal.Equals(value)) return;
+                _lastPunchDateTimeLocal = value;
                 OnPropertyChanged();
             }
         }
