@@ -61,7 +61,7 @@ public static class MauiProgram
         services.AddSingleton<IStorageService, StorageService>();
         services.AddSingleton<IConnectivityService, ConnectivityService>();
         services.AddSingleton<IDialogService, DialogService>();
-        services.AddSingleton<IPermissonsService, PermissionsService>();
+        services.AddSingleton<IPermissionsService, PermissionsService>();
         services.AddSingleton<IPlatformInfoService, PlatformInfoService>();
         services.AddSingleton<IAppInfoProvider, AppInfoProvider>();
         services.AddSingleton<ILocationInfoProvider, LocationInfoProvider>();

@@ -26,7 +26,7 @@ namespace Qualavo.Mobile.Shared.Services
         Disabled,
     }
     
-    public interface IPermissonsService
+    public interface IPermissionsService
     {
         Task<PermissionStatusEnum> CheckLocationInUsePermissionAsync();
         Task<PermissionStatusEnum> RequestLocationInUsePermissionAsync();

@@ -61,7 +61,7 @@ namespace Qualavo.Mobile.Authentication
         private IQualavoDependencyService _dependencyService;
         private IGeolocationService _geolocationService;
         private IDialogService _dialogService;
-        private IPermissonsService _permissionCheck;
+        private IPermissionsService _permissionCheck;
         private ILogger<Login> _logger;
         private IAuthenticationService _authenticationService;
 
@@ -1245,7 +1245,7 @@ namespace Qualavo.Mobile.Authentication
         /// Gets or sets the PermissionCheck
         /// </summary>
         [Inject]
-        private IPermissonsService PermissionCheck
+        private IPermissionsService PermissionCheck
         {
             get => _permissionCheck;
             set

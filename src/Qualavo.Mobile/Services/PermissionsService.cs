@@ -4,7 +4,7 @@ using PermissionStatus = Microsoft.Maui.ApplicationModel.PermissionStatus;
 
 namespace Qualavo.Mobile.Services
 {
-    internal class PermissionsService(IDialogService dialogService) : IPermissonsService
+    internal class PermissionsService(IDialogService dialogService) : IPermissionsService
     {
         private IDialogService DialogService { get; } = dialogService;
 
