@@ -44,7 +44,7 @@ namespace Qualavo.Mobile.Shared.Services
             _appInfoProvider.UpdateLocationData(locationInfo);
         }
 
-        public void HandleListingFailed(Exception ex)
+        public void HandleListeningFailed(Exception ex)
         {
             _locationInfoGettingTask.TrySetException(new GeolocationListeningException(ex.Message, ex));
         }

@@ -18,7 +18,7 @@ internal class GeolocationService : IGeolocationService, IDisposable
         Geolocation.Default.LocationChanged += GeolocationChanged;
         Geolocation.Default.ListeningFailed += GeolocationFailed;
         _ = Geolocation.Default.StartListeningForegroundAsync(new GeolocationListeningRequest(GeolocationAccuracy.Best, TimeSpan.FromSeconds(5)))
-            .ContinueWith(t => _locationInfoProvider.HandleListingFailed(t.Exception!.InnerException!), TaskContinuationOptions.OnlyOnFaulted);
+            .ContinueWith(t => _locationInfoProvider.HandleListeningFailed(t.Exception!.InnerException!), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     #region IDisposable
@@ -39,7 +39,7 @@ internal class GeolocationService : IGeolocationService, IDisposable
 
     private void GeolocationFailed(object? sender, GeolocationListeningFailedEventArgs e)
     {
-        _locationInfoProvider.HandleListingFailed(new GeolocationListeningException($"{e.Error}"));
+        _locationInfoProvider.HandleListeningFailed(new GeolocationListeningException($"{e.Error}"));
     }
 
     #endregion private methods

@@ -6,7 +6,7 @@ namespace Qualavo.Mobile.Shared.Services.Interfaces
     public interface ILocationInfoProvider
     {
         void HandleLocationChanged(LocationInfo locationInfo);
-        void HandleListingFailed(Exception ex);
+        void HandleListeningFailed(Exception ex);
         Task<LocationInfo> GetLocationAsync(int attemptNum = 0, LocationInfo mostAccurateAttempt = null);
     }
 }
