@@ -434,7 +434,7 @@ namespace Qualavo.Mobile.Services
             SetStartDateLocal(pinInfo.StartDateLocal);
             SetEndDateLocal(pinInfo.EndDateLocal);
             SetLocationName(pinInfo.LocationName);
-            SetStreetAdderss(pinInfo.AddressLine1);
+            SetStreetAddress(pinInfo.AddressLine1);
             SetAddressLine2(pinInfo.AddressLine2);
             SetScheduleUuid(pinInfo.ScheduleUuid);
             SetGuardPin(pinInfo.Pin);
@@ -454,7 +454,7 @@ namespace Qualavo.Mobile.Services
             SetStartDateLocal(null);
             SetEndDateLocal(null);
             SetLocationName(null);
-            SetStreetAdderss(null);
+            SetStreetAddress(null);
             SetAddressLine2(null);
             SetScheduleUuid(null);
             SetGuardPin(null);
@@ -472,7 +472,7 @@ namespace Qualavo.Mobile.Services
             Preferences.Set(AddressLine2Key, addressLine2);
         }
 
-        private void SetStreetAdderss(string addressLine1)
+        private void SetStreetAddress(string addressLine1)
         {
             Preferences.Set(StreetAddressKey, addressLine1);
         }
