@@ -267,14 +267,14 @@ namespace Qualavo.Mobile.Shared.Services
 
 
                 // Over writing with parsing full parsing type 
-                var result2 = JsonConvert.DeserializeObject<WebSocketEvent<Qualavo.Events.Schedule.ScheduleStatusChangeEvent>>(message);
-                if(Enum.TryParse<ScheduleStatusType>(result2?.Detail?.ScheduleStatus, true, out var statusType))
+                var statusChangeEvent = JsonConvert.DeserializeObject<WebSocketEvent<Qualavo.Events.Schedule.ScheduleStatusChangeEvent>>(message);
+                if(Enum.TryParse<ScheduleStatusType>(statusChangeEvent?.Detail?.ScheduleStatus, true, out var statusType))
                 {
                     ScheduleStatus = statusType;
                 }
                 else
                 {
-                    _logger.LogError("Received unknown status type: " + result2?.Detail?.ScheduleStatus);
+                    _logger.LogError("Received unknown status type: " + statusChangeEvent?.Detail?.ScheduleStatus);
                 }                    
 
 

@@ -24,7 +24,7 @@ namespace Qualavo.Mobile.Shared.Services.Interfaces
         int GetClientId();
         void SetClientId(int clientId);
         int GetClientLocationId();
-        void SetClientLocationId(int clientId);
+        void SetClientLocationId(int clientLocationId);
         int GetScheduleId();
         void SetScheduleId(int scheduleId);
         Guid? GetScheduleUuid();
