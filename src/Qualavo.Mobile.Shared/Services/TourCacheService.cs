@@ -58,7 +58,7 @@ namespace Qualavo.Mobile.Shared.Services
                     var cachedTours =
                         JsonConvert.DeserializeObject<List<CachedTour>>(
                             File.ReadAllText(_unsyncedTourExecutionsDiskCacheFilePath));
-                    UnsyncedTourRouteExecutions.AddRange((ICollection<CachedTour>)cachedTours);
+                    UnsyncedTourRouteExecutions.AddRange(cachedTours);
                 }
                 catch (Exception e)
                 {
