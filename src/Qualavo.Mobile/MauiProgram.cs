@@ -92,7 +92,7 @@ public static class MauiProgram
         services.AddSingleton<IScheduleStatusMonitor, ScheduleStatusMonitor>();
         services.AddScoped<IQualavoNotificationService, QualavoNotificationService>();
         // the tour reminders' action (id 100) on which QualavoNotificationService opens the tours page
-        LocalNotificationCenter.Current.RegisterCategoryList([new NotificationCategory(NotificationCategoryType.LocalReminder) { ActionList = [new NotificationAction(100) { Title = "Open Tours" }] }]);
+        LocalNotificationCenter.Current.RegisterCategoryList([new NotificationCategory(NotificationCategoryType.Reminder) { ActionList = [new NotificationAction(100) { Title = "Open Tours" }] }]);
         services.AddSingleton<ApplicationStateService>();
 
         services.AddScoped<HeaderViewModel>();

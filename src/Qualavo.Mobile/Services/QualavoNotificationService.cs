@@ -100,7 +100,7 @@ namespace Qualavo.Mobile.Services
             bool success = await notificationService.Show(new NotificationRequest()
             {
                 NotificationId = LastNotificationId += 1,
-                CategoryType = NotificationCategoryType.LocalReminder,
+                CategoryType = NotificationCategoryType.Reminder,
                 Title = title,
                 Description= description,
                 ReturningData = returningData,

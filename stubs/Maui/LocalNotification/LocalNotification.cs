@@ -9,7 +9,7 @@ namespace Plugin.LocalNotification
     public enum NotificationCategoryType
     {
         None,
-        LocalReminder
+        Reminder
     }
 
     public class NotificationRequestSchedule
