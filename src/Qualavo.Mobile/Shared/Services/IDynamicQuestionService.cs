@@ -5,7 +5,7 @@ using Qualavo.Mobile.Shared.Models.Tours;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.Logging.Abstractions;
 
-// Kept out of the build: 010 declares Qualavo.Mobile.Shared.Services.IDynamicQuestionService, which the callers and
+// Kept out of the build: Qualavo.Mobile.Shared declares Qualavo.Mobile.Shared.Services.IDynamicQuestionService, which the callers and
 // Qualavo.Mobile.Services.DynamicQuestionService use; this older shape needs DynamicQuestionFilter, which exists nowhere.
 #if false
 namespace Qualavo.Mobile.Shared.Services;
