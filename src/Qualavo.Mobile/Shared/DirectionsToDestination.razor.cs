@@ -158,8 +158,8 @@ public class DirectionsToDestination : ComponentBase
     }
 
     private (string, string) ParseAddress(string rawAddress) {
-        var lastComma = rawAddress.IndexOf(',');
-        return lastComma > -1 ? (rawAddress.Substring(0, lastComma), rawAddress.Substring(lastComma + 1, rawAddress.Length - lastComma - 1)) : (rawAddress, string.Empty);
+        var firstComma = rawAddress.IndexOf(',');
+        return firstComma > -1 ? (rawAddress.Substring(0, firstComma), rawAddress.Substring(firstComma + 1, rawAddress.Length - firstComma - 1)) : (rawAddress, string.Empty);
     }
 
     #region Rendering

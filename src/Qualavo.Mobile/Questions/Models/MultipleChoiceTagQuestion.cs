@@ -9,7 +9,7 @@ namespace Qualavo.Mobile.Questions.Models;
 
 public class MultipleChoiceTagQuestion : BaseTagQuestion<List<int>>
 {
-    private ObservableCollection<AnswerChoice> ats;
+    private ObservableCollection<AnswerChoice> _possibleAnswers;
 
     public MultipleChoiceTagQuestion()
     {
@@ -29,13 +29,13 @@ public class MultipleChoiceTagQuestion : BaseTagQuestion<List<int>>
 
     public ObservableCollection<AnswerChoice> PossibleAnswers
     {
-        get => ats;
+        get => _possibleAnswers;
         set
         {
-            if (Equals(ats, value))
+            if (Equals(_possibleAnswers, value))
                 return;
 
-            ats = value;
+            _possibleAnswers = value;
             OnPropertyChanged(nameof(PossibleAnswers));
         }
     }

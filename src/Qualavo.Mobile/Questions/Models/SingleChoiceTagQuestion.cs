@@ -16,16 +16,16 @@ public class SingleChoiceTagQuestion : BaseTagQuestion<int?>
 
     public override Type QuestionComponentType => typeof(SingleChoiceTagQuestionComponent);
 
-    private IEnumerable<AnswerChoice> att = Array.Empty<AnswerChoice>();
+    private IEnumerable<AnswerChoice> _possibleAnswers = Array.Empty<AnswerChoice>();
     public IEnumerable<AnswerChoice> PossibleAnswers
     {
-        get => att;
+        get => _possibleAnswers;
         set
         {
-            if (Equals(att, value))
+            if (Equals(_possibleAnswers, value))
                 return;
 
-            att = value;
+            _possibleAnswers = value;
             OnPropertyChanged(nameof(PossibleAnswers));
         }
     }
