@@ -87,7 +87,6 @@ public class CameraService(ImageUtils imageUtils) : ICameraService
         var image = PlatformImage.FromStream(stream)?.Downsize(1000, true);
 
         // Rotate the image
-        IImage? rotated = _imageUtils.RotateImage(image, orientation);
-        return rotated;
+        return _imageUtils.RotateImage(image, orientation);
     }
 }

@@ -42,11 +42,9 @@ public class DirectionsToDestination : ComponentBase
     /// Only called from map1 ref
     /// </summary>
     private async Task OnAfterInitAsync() {
-        var dirRen = await DirectionsRenderer.CreateAsync(_map1!.JsRuntime, new DirectionsRendererOptions {
+        _dirRend = await DirectionsRenderer.CreateAsync(_map1!.JsRuntime, new DirectionsRendererOptions {
             Map = _map1.InteropObject
         });
-
-        _dirRend = dirRen;
 
         await ProcessGpsLocationInfo();
         IsMapLoading = false;
