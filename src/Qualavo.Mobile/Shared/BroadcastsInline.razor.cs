@@ -111,9 +111,9 @@ public class BroadcastsInline : BroadcastsBase
         builder.OpenComponent<VideoPlayerModal>(100);
         builder.AddComponentParameter(101, "IsVisible", CurrentVideo != null);
         builder.AddComponentParameter(102, "Video", CurrentVideo);
-        builder.AddComponentParameter(103, "OnVideoProgressChanged", EventCallback.Factory.Create<double>(this, new Func<double, Task>(UpdateVideoProgress)));
-        builder.AddComponentParameter(104, "OnVideoEnd", EventCallback.Factory.Create<string>(this, new Func<string, Task>(OnVideoEnded)));
-        builder.AddComponentParameter(105, "OnClose", EventCallback.Factory.Create(this, new Func<Task>(OnCloseClick)));
+        builder.AddComponentParameter(103, "OnVideoProgressChanged", EventCallback.Factory.Create<double>(this, UpdateVideoProgress));
+        builder.AddComponentParameter(104, "OnVideoEnd", EventCallback.Factory.Create<string>(this, OnVideoEnded));
+        builder.AddComponentParameter(105, "OnClose", EventCallback.Factory.Create(this, OnCloseClick));
         builder.CloseComponent();
     }
 
