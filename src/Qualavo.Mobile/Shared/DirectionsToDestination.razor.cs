@@ -42,11 +42,9 @@ public class DirectionsToDestination : ComponentBase
     /// Only called from map1 ref
     /// </summary>
     private async Task OnAfterInitAsync() {
-        var dirRen = await DirectionsRenderer.CreateAsync(_map1!.JsRuntime, new DirectionsRendererOptions {
+        _dirRend = await DirectionsRenderer.CreateAsync(_map1!.JsRuntime, new DirectionsRendererOptions {
             Map = _map1.InteropObject
         });
-
-        _dirRend = dirRen;
 
         await ProcessGpsLocationInfo();
         IsMapLoading = false;
@@ -158,8 +156,8 @@ public class DirectionsToDestination : ComponentBase
     }
 
     private (string, string) ParseAddress(string rawAddress) {
-        var lastComma = rawAddress.IndexOf(',');
-        return lastComma > -1 ? (rawAddress.Substring(0, lastComma), rawAddress.Substring(lastComma + 1, rawAddress.Length - lastComma - 1)) : (rawAddress, string.Empty);
+        var firstComma = rawAddress.IndexOf(',');
+        return firstComma > -1 ? (rawAddress.Substring(0, firstComma), rawAddress.Substring(firstComma + 1, rawAddress.Length - firstComma - 1)) : (rawAddress, string.Empty);
     }
 
     #region Rendering
