@@ -331,8 +331,12 @@ public partial class ExecuteTourPageViewModel : BaseConnectivityViewModel
 
         if (TourRoute != null)
         {
-            matchedExpectedTour.Days = DateTime.Now.DayOfWeek.MapDayOfWeekToTourDayOfWeek();
-            TourRoute.MatchedExpectedTour = matchedExpectedTour;
+            TourRoute.MatchedExpectedTour = new ExpectedTours
+            {
+                Days = DateTime.Now.DayOfWeek.MapDayOfWeekToTourDayOfWeek(),
+                StartTimeLocal = matchedExpectedTour.StartTimeLocal,
+                EndTimeLocal = matchedExpectedTour.EndTimeLocal
+            };
         }
     }
 

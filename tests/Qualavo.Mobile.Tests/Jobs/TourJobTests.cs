@@ -7,6 +7,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 using Qualavo.GuardTours.Client;
+using Qualavo.GuardTours.Contract.Extensions;
 using Qualavo.Mobile.Shared.Helpers.Interfaces;
 using Qualavo.Mobile.Shared.Lists;
 using Qualavo.Mobile.Shared.Models.Enums;
@@ -28,8 +29,9 @@ public class TourJobTests : AppHarness
 {
     private const string Entrance = "c0000000-0000-4000-8000-000000000001", MailRoom = "c0000000-0000-4000-8000-000000000002", Stairwell = "c0000000-0000-4000-8000-000000000003";
 
-    /// <summary>Maria lists her tours and starts the Lobby Perimeter tour due now, as ToursPage and ExecuteTourPage do.</summary>
-    private async Task<ExecuteTourPageViewModel> StartTour()
+    /// <summary>Maria lists her tours and starts the Lobby Perimeter tour due now, as ToursPage and ExecuteTourPage do
+    /// (expected so many days before, as a tour whose window opened before midnight is).</summary>
+    private async Task<ExecuteTourPageViewModel> StartTour(int expectedDaysBefore = 0)
     {
         await LogIn();
         await Get<ToursPageViewModel>().InitializeAsync();
@@ -37,7 +39,7 @@ public class TourJobTests : AppHarness
         var tour = Get<ITourDataHelper>().GetTourForAvailableTour(available);
         Get<ITourCacheService>().ActiveTour = tour;
         var page = ActivatorUtilities.CreateInstance<ExecuteTourPageViewModel>(App, new Navigation());
-        await page.Initialize(tour.Name, tour.TourRouteId.ToString(), tour.TourId.ToString(), tour.TourStartDate!.Value.ToString("yyyyMMddHHmmss"), false);
+        await page.Initialize(tour.Name, tour.TourRouteId.ToString(), tour.TourId.ToString(), tour.TourStartDate!.Value.AddDays(-expectedDaysBefore).ToString("yyyyMMddHHmmss"), false);
         return page;
     }
 
@@ -121,6 +123,29 @@ public class TourJobTests : AppHarness
         await Until(() => init.IsFaulted || DeviceState.Alerts.Any(a => a.Message == "There was an error retrieving your tour details"));
         DeviceState.AnswerAlert(false);
         await init;
+    }
+
+    [Fact]
+    public async Task TasksOfATourExpectedTheDayBeforeAreSavedWithTodayAsItsMatchedDayAndTheRouteKeepsItsDays()
+    {
+        var page = await StartTour(expectedDaysBefore: 1);
+        await page.ProcessTagContent(Entrance);
+        page.QuestionModalVM.TaskSelected((ITagQuestion<bool?>)page.QuestionModalVM.Questions![0]);
+
+        page.QuestionModalVM.HandleAnswerTaskClicked(); // Complete Task
+        await Until(() => Saved(page).CheckpointResults.Single().TaskResults[0].Status == GuardTours.Contract.Common.Enums.CheckpointTaskStatus.Completed);
+        var complete = page.SaveQuestions(); // Complete: a later save looks the expected tour up again
+        var alerts = new List<string>();
+        await Until(() =>
+        {
+            alerts.AddRange(DeviceState.Alerts.Select(a => a.Message));
+            while (DeviceState.AnswerAlert(false)) { }
+            return complete.IsCompleted;
+        });
+
+        Assert.Empty(alerts);
+        Assert.Equal((int)DateTime.Now.DayOfWeek.MapDayOfWeekToTourDayOfWeek(), (int)Saved(page).MatchedExpectedTour.Days);
+        Assert.All(page.TourRoute.ExpectedTours, expected => Assert.Equal(127, (int)expected.Days));
     }
 
     [Fact]
