@@ -68,6 +68,9 @@ public class MainLayout : LayoutComponentBase, IDisposable
     [Inject]
     private IAuthenticationService AuthenticationService { get; set; } = null!;
 
+    [Inject]
+    private ITourCacheService TourCacheService { get; set; } = null!;
+
     public bool IsLoggedOut
     {
         get => _isLoggedOut;
@@ -245,6 +248,7 @@ public class MainLayout : LayoutComponentBase, IDisposable
         LocalNotificationCenter.Current.ClearAll();
         LocalNotificationCenter.Current.CancelAll();
         AuthenticationService.LogOut();
+        TourCacheService.ClearCachedInMemoryTourData();
         ShowLogOut = false;
         ShowChangePin = false;
         IsLoggedOut = true;

@@ -94,6 +94,23 @@ public class DashboardJobTests : AppHarness, IAsyncLifetime
     }
 
     [Fact]
+    public async Task SigningOutDropsTheGuardsToursSoTheNextGuardOnTheDeviceLoadsHisOwn()
+    {
+        var app = await Dashboard();
+        var tours = _ui!.Services.GetRequiredService<IToursService>();
+        Assert.True(await tours.HasTours());
+
+        await OpenMenuItem(app, "Sign Out");
+        await Press(app, "Continue");
+        var auth = _ui.Services.GetRequiredService<IAuthenticationService>();
+        await auth.Login(Get<IStorageService>().GetCustomerKey(), "4567", Longitude, Latitude, "ABC-D", null, null, ""); // Tom, Loading Dock: a post without tours
+        _ui.Services.GetRequiredService<IStorageService>().StorePinInfo((await _ui.Services.GetRequiredService<IGuardInfoService>().GetPinInfoAsync(true))!); // as his dashboard does
+
+        Assert.False(await tours.HasTours());
+        Assert.Empty(await tours.GetAvailableToursAsync());
+    }
+
+    [Fact]
     public async Task DeviceTestShowsTheGpsPositionDeviceIdAndBuild()
     {
         DeviceState.SetPosition(40.7131, -74.0059, 8);
