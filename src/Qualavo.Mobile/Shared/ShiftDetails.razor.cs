@@ -13,7 +13,7 @@ namespace Qualavo.Mobile.Shared
         
         private GetPinInfoResponse.ClockClass? LastClockIn => AllClocks?.FirstOrDefault(c => c.Type == GetPinInfoResponse.ClockTypeEnum.In && !c.IsStatusCheck);
         private TimeSpan CheckInTimeRemaining { get; set; }
-        private TimeSpan CurrentTimeOnPost => LastClockIn?.TimeUtc == null ? default : DateTime.UtcNow.Subtract(LastClockIn.TimeUtc.Value);
+        private TimeSpan CurrentTimeOnPost => LastClockIn?.TimeUtc == null || IsEmployee && PreviousClockOut > LastClockIn.TimeLocal ? default : DateTime.UtcNow.Subtract(LastClockIn.TimeUtc.Value);
         private DateTime? PreviousClockOut => AllClocks?.FirstOrDefault(c => c.Type == GetPinInfoResponse.ClockTypeEnum.Out)?.TimeLocal;
         private readonly string _hoursMinutesFormat = "h:mm tt";
         private readonly string _hoursMinutes = "h'h '%m'm'";
@@ -141,7 +141,7 @@ namespace Qualavo.Mobile.Shared
             if (NextCheckInTimeUtc == null && AllClocks?.Any() != true) return;
             await InvokeAsync(() =>
             {
-                if (CurrentTimeOnPost != default) TimeOnPost = CurrentTimeOnPost + PastTimeOnPost;
+                if (LastClockIn?.TimeUtc != null) TimeOnPost = CurrentTimeOnPost + PastTimeOnPost;
                 if (NextCheckInTimeUtc != null) CheckInTimeRemaining = NextCheckInTimeUtc.Value.Subtract(DateTime.UtcNow);
 
                 StateHasChanged();

@@ -136,6 +136,10 @@ public class ShiftJobTests : AppHarness, IAsyncLifetime
         // a clock-out and a new clock-in: the hour before the break counts too
         shown[0].Render(p => p.Add(d => d.AllClocks, [Clock(ClockTypeEnum.In, 5), Clock(ClockTypeEnum.Out, 10), Clock(ClockTypeEnum.In, 70)]));
         shown[0].WaitForAssertion(() => Assert.Equal("1h 5m", TimeOnPost(shown[0])), TimeSpan.FromSeconds(5));
+
+        // a clock-out after the last clock-in: the finished punches only, and the count stops
+        shown[1].Render(p => p.Add(d => d.AllClocks, [Clock(ClockTypeEnum.Out, 2), Clock(ClockTypeEnum.In, 5)]));
+        shown[1].WaitForAssertion(() => Assert.Equal("3 minutes", TimeOnPost(shown[1])), TimeSpan.FromSeconds(5));
     }
 
     [Fact]
