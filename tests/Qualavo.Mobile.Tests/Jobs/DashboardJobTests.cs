@@ -61,7 +61,7 @@ public class DashboardJobTests : AppHarness, IAsyncLifetime
         await Press(app, "View Officer Instructions");
 
         Assert.Equal("Badge in at the security desk. Keys are in lock box 3.", app.Find(".officerInstructionsWrapper").TextContent.Trim());
-        app.Find("select.officerInstructionsDropDown").Change("1"); // Post Orders
+        await app.Find("select.officerInstructionsDropDown").ChangeAsync(new ChangeEventArgs { Value = "1" }); // Post Orders
         // the mobile text of each, or its full text where it has none
         Assert.Equal(["Log every visitor; check photo ID.", "Deliveries go to the loading dock between 7:00 and 11:00.", "911 first, then supervisor 212-555-0199."],
             app.FindAll(".post-order-list-item").Select(li => li.TextContent));

@@ -155,11 +155,11 @@ public class IncidentJobTests : AppHarness
         AngleSharp.Dom.IElement Select(string emptyText) => report.FindAll("select").Single(s => s.QuerySelector("option")?.TextContent == emptyText);
         report.WaitForState(() => report.FindAll("option").Count(o => o.TextContent is "Safety" or "Roof Check") == 2, TimeSpan.FromSeconds(10));
 
-        Select("Select an incident category").Change("0"); // Safety
+        await Select("Select an incident category").ChangeAsync(new ChangeEventArgs { Value = "0" }); // Safety
         var type = Question<IncidentTypeTagQuestion>(report, "incidentType").Answer.Value;
         Assert.Equal((1, null), (type.IncidentCategoryId, type.IncidentTypeId));
 
-        Select("Select a tour").Change(report.FindAll("option").Single(o => o.TextContent == "Roof Check").GetAttribute("value"));
+        await Select("Select a tour").ChangeAsync(new ChangeEventArgs { Value = report.FindAll("option").Single(o => o.TextContent == "Roof Check").GetAttribute("value") });
         var tour = Question<AssociatedTourTagQuestion>(report, "associatedTour");
         Assert.Empty(tour.Answer.Value.CheckpointIds);
         Assert.False(tour.Validate());
